@@ -1,0 +1,35 @@
+// Stand-in for the nend plug-in (NendUnityPlugin.AD / NendUnityPlugin.Common). No ad network can be
+// reached here: unless AdStandIn.Fill is set, Show raises AdFailedToReceive.
+using System;
+using UnityEngine;
+
+namespace NendUnityPlugin.Common
+{
+	public sealed class NendAdErrorEventArgs : EventArgs
+	{
+		public string Message { get; set; }
+	}
+}
+
+namespace NendUnityPlugin.AD
+{
+	using NendUnityPlugin.Common;
+
+	public sealed class NendAdBanner : MonoBehaviour
+	{
+		public event EventHandler AdLoaded, AdReceived, AdClicked, AdBacked;
+		public event EventHandler<NendAdErrorEventArgs> AdFailedToReceive;
+
+		public void Show()
+		{
+			if (AdStandIn.Fill)
+			{
+				AdLoaded?.Invoke(this, EventArgs.Empty);
+				AdReceived?.Invoke(this, EventArgs.Empty);
+			}
+			else AdFailedToReceive?.Invoke(this, new NendAdErrorEventArgs { Message = "No fill" });
+		}
+
+		public void Hide() { }
+	}
+}
