@@ -59,6 +59,12 @@ namespace UnityEngine.SceneManagement
 			MousePosition = Vector3.zero;
 		}
 
+		/// <summary>The components of g, for the host's button presses.</summary>
+		public static IEnumerable<Component> Components(GameObject g) => g.components.Where(c => !c.destroyed).ToList();
+
+		/// <summary>The saved PlayerPrefs, for the host's print.</summary>
+		public static IEnumerable<KeyValuePair<string, object>> Prefs => PlayerPrefs.values;
+
 		public static void RegisterScene(string name, Action build) => scenes[name] = build;
 
 		/// <summary>Makes an object (a UI one has a RectTransform) under parent, or at the root.</summary>
