@@ -14,6 +14,7 @@ public static partial class Scenes
 	{
 		StandInEngine.RegisterScene("scene00Base", Scene00Base);
 		StandInEngine.RegisterScene("scene00Title", Scene00Title);
+		StandInEngine.RegisterScene("scene01", Scene01);
 	}
 
 	// --- helpers -------------------------------------------------------------------------------

@@ -20,3 +20,34 @@ static class Game
 	public static T Field<T>(object o, string name) =>
 		(T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
 }
+
+static class Layout
+{
+	/// <summary>RDATA: 49 road codes (type*1000+turn), -1 for an empty cell; cells are (i, j) = (x, z).</summary>
+	public static string Roads(params (int i, int j, int type, int turn)[] cells)
+	{
+		var a = Enumerable.Repeat("-1", 49).ToArray();
+		foreach (var c in cells) a[c.j * 7 + c.i] = (c.type * 1000 + c.turn).ToString();
+		return string.Join(",", a) + ",";
+	}
+
+	/// <summary>ODATA: 64 building codes (kind*1000+variant), -1 for an empty cell.</summary>
+	public static string Lots(params (int i, int j, int code)[] cells)
+	{
+		var a = Enumerable.Repeat("-1", 64).ToArray();
+		foreach (var c in cells) a[c.j * 8 + c.i] = c.code.ToString();
+		return string.Join(",", a) + ",";
+	}
+
+	/// <summary>A play scene loaded with a stored layout (TYPE 1), as the town maker leaves it.</summary>
+	public static void Load(string scene, string rdata, string odata)
+	{
+		Game.Boot();
+		Game.Frames(130);
+		PlayerPrefs.SetInt("TYPE", 1);
+		PlayerPrefs.SetString("RDATA", rdata);
+		PlayerPrefs.SetString("ODATA", odata);
+		StandInEngine.LoadScene(scene);
+		Game.Frames(1);
+	}
+}
