@@ -687,8 +687,8 @@ public class controller02 : MonoBehaviour
         //盤面上にあると視線上に
         if (touchPanel.isRoadIcon)
         {
-            tx = (int)(((touchPos.x * scrInfo.cnvW - _panelSetStR.x)) / _panelSetSize);
-            ty = (int)(((touchPos.y * scrInfo.cnvH - _panelSetStR.y)) / _panelSetSize);
+            tx = Mathf.FloorToInt(((touchPos.x * scrInfo.cnvW - _panelSetStR.x)) / _panelSetSize);
+            ty = Mathf.FloorToInt(((touchPos.y * scrInfo.cnvH - _panelSetStR.y)) / _panelSetSize);
             if (tx == tx2 && ty == ty2) { }
             else
             {
@@ -717,8 +717,8 @@ public class controller02 : MonoBehaviour
         }
         else
         {
-            tx = (int)(((touchPos.x * scrInfo.cnvW - _panelSetSt.x)) / _panelSetSize);
-            ty = (int)(((touchPos.y * scrInfo.cnvH - _panelSetSt.y)) / _panelSetSize);
+            tx = Mathf.FloorToInt(((touchPos.x * scrInfo.cnvW - _panelSetSt.x)) / _panelSetSize);
+            ty = Mathf.FloorToInt(((touchPos.y * scrInfo.cnvH - _panelSetSt.y)) / _panelSetSize);
             if (tx == tx2 && ty == ty2) { }
             else
             {
@@ -777,8 +777,8 @@ public class controller02 : MonoBehaviour
         {
             if (touchPanel.isRoadIcon)
             {
-                tx = (int)(((touchPos.x * scrInfo.cnvW - _panelSetStR.x)) / _panelSetSize);
-                ty = (int)(((touchPos.y * scrInfo.cnvH - _panelSetStR.y)) / _panelSetSize);
+                tx = Mathf.FloorToInt(((touchPos.x * scrInfo.cnvW - _panelSetStR.x)) / _panelSetSize);
+                ty = Mathf.FloorToInt(((touchPos.y * scrInfo.cnvH - _panelSetStR.y)) / _panelSetSize);
                 if (tx >= 0 && tx < 7 && ty >= 0 && ty < 7 &&
                     !isAliveSet(tx, ty, true, touchPanel))
                 {
@@ -790,8 +790,8 @@ public class controller02 : MonoBehaviour
             }
             else
             {
-                tx = (int)(((touchPos.x * scrInfo.cnvW - _panelSetSt.x)) / _panelSetSize);
-                ty = (int)(((touchPos.y * scrInfo.cnvH - _panelSetSt.y)) / _panelSetSize);
+                tx = Mathf.FloorToInt(((touchPos.x * scrInfo.cnvW - _panelSetSt.x)) / _panelSetSize);
+                ty = Mathf.FloorToInt(((touchPos.y * scrInfo.cnvH - _panelSetSt.y)) / _panelSetSize);
                 if (tx >= 0 && tx < 8 && ty >= 0 && ty < 8 &&
                     !isAliveSet(tx, ty, false, touchPanel))
                 {

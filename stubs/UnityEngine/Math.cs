@@ -165,6 +165,7 @@ namespace UnityEngine
 		public static float Min(float a, float b) => MathF.Min(a, b);
 		public static float Max(float a, float b) => MathF.Max(a, b);
 		internal static float Clamp01(float t) => t < 0 ? 0 : t > 1 ? 1 : t;
+		public static int FloorToInt(float f) => (int)MathF.Floor(f);
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 		public static float MoveTowards(float current, float target, float maxDelta) =>
 			MathF.Abs(target - current) <= maxDelta ? target : current + MathF.Sign(target - current) * maxDelta;
