@@ -17,6 +17,7 @@ public static class Host
 	public static void Boot(int? seed = null)
 	{
 		StandInEngine.Reset();
+		pressed = null;
 		if (seed.HasValue) UnityEngine.Random.InitState(seed.Value);
 		Scenes.Register();
 		StandInEngine.LoadScene("scene00Base");
@@ -69,25 +70,36 @@ public static class Host
 		return v;
 	}
 
+	static GameObject pressed;
+
+	/// <summary>
+	/// A touch: the topmost live UI element under the point that handles it gets the down; as in
+	/// Unity's event system, the drags and the up go to the element that got the down.
+	/// </summary>
 	static string Touch(string kind, float x, float y)
 	{
 		StandInEngine.MousePosition = new Vector3(x, y, 0);
-		Component target = null;
-		foreach (var g in StandInEngine.Live())
-		{
-			if (!g.activeSelf || !(g.transform is RectTransform r) || !Active(g)) continue;
-			Component h = kind == "down" ? (Component)g.GetComponent<IPointerDownHandler>() : kind == "drag" ? (Component)g.GetComponent<IDragHandler>() : (Component)g.GetComponent<IPointerUpHandler>();
-			if (h == null || (h is Behaviour b && !b.enabled)) continue;
-			Vector2 c = Corner(r);
-			if (x >= c.x && x <= c.x + r.sizeDelta.x && y >= c.y && y <= c.y + r.sizeDelta.y) target = h;
-		}
-		if (target == null) return kind + " " + x + " " + y + ": nothing\n";
+		GameObject target = null;
+		if (kind != "down" && pressed != null && Active(pressed)) target = pressed;
+		else
+			foreach (var g in StandInEngine.Live())
+			{
+				if (!(g.transform is RectTransform r) || !Active(g) || Handler(g, kind) == null) continue;
+				Vector2 c = Corner(r);
+				if (x >= c.x && x <= c.x + r.sizeDelta.x && y >= c.y && y <= c.y + r.sizeDelta.y) target = g;
+			}
+		pressed = kind == "up" ? null : kind == "down" ? target : pressed;
+		var h = target == null ? null : Handler(target, kind);
+		if (h == null) return kind + " " + x + " " + y + ": nothing\n";
 		var e = new PointerEventData();
-		if (kind == "down") ((IPointerDownHandler)target).OnPointerDown(e);
-		else if (kind == "drag") ((IDragHandler)target).OnDrag(e);
-		else ((IPointerUpHandler)target).OnPointerUp(e);
-		return kind + " " + x + " " + y + ": " + target.gameObject.name + "\n";
+		if (kind == "down") ((IPointerDownHandler)h).OnPointerDown(e);
+		else if (kind == "drag") ((IDragHandler)h).OnDrag(e);
+		else ((IPointerUpHandler)h).OnPointerUp(e);
+		return kind + " " + x + " " + y + ": " + target.name + "\n";
 	}
+
+	static Component Handler(GameObject g, string kind) =>
+		kind == "down" ? (Component)g.GetComponent<IPointerDownHandler>() : kind == "drag" ? (Component)g.GetComponent<IDragHandler>() : (Component)g.GetComponent<IPointerUpHandler>();
 
 	static bool Active(GameObject g)
 	{

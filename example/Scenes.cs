@@ -15,6 +15,8 @@ public static partial class Scenes
 		StandInEngine.RegisterScene("scene00Base", Scene00Base);
 		StandInEngine.RegisterScene("scene00Title", Scene00Title);
 		StandInEngine.RegisterScene("scene01", Scene01);
+		StandInEngine.RegisterScene("scene02", Scene02);
+		StandInEngine.RegisterScene("scene03", Scene03);
 	}
 
 	// --- helpers -------------------------------------------------------------------------------

@@ -190,3 +190,28 @@ public static partial class Scenes
 		PlayScene<controller, objCtrler, carCtrler>(out _, out _, out _);
 	}
 }
+
+public static partial class Scenes
+{
+	/// <summary>The title image, the counter, and the end title with its button, of scene03 and scene04.</summary>
+	static void EndScreen(dynamic con)
+	{
+		GameObject cv = ((Canvas)con.cnv).gameObject;
+		con.GUI_titleImage = Img("titleImage", cv, 460, 440, 1000, 400);
+		con.GUI_txt = Txt("zanText", cv, 40, 1160, 900, 100);
+		con.GUI_endTitleImage = Img("endTitleImage", cv, 460, 540, 1000, 400).rectTransform;
+		con.GUI_endTitleBtn = Img("endTitleBtn", cv, 760, 300, 400, 160).rectTransform;
+	}
+
+	// --- scene03: demolition -----------------------------------------------------------------
+
+	static void Scene03()
+	{
+		dynamic con = PlayScene<controller03, objCtrler03, carCtrler03>(out dynamic obj, out _, out GameObject templates);
+		EndScreen(con);
+		var k = Obj("objKaitai", templates).AddComponent<objKaitai>();
+		k.ms = k.gameObject.AddComponent<MeshFilter>();
+		k.msR = k.gameObject.AddComponent<MeshRenderer>();
+		obj.preObjKaitai = k.gameObject;
+	}
+}
