@@ -17,6 +17,7 @@ public static partial class Scenes
 		StandInEngine.RegisterScene("scene01", Scene01);
 		StandInEngine.RegisterScene("scene02", Scene02);
 		StandInEngine.RegisterScene("scene03", Scene03);
+		StandInEngine.RegisterScene("scene04", Scene04);
 	}
 
 	// --- helpers -------------------------------------------------------------------------------

@@ -215,3 +215,54 @@ public static partial class Scenes
 		obj.preObjKaitai = k.gameObject;
 	}
 }
+
+public static partial class Scenes
+{
+	// --- scene04: chick chase ----------------------------------------------------------------
+
+	static void Scene04()
+	{
+		dynamic con = PlayScene<controller04, objCtrler04, carCtrler04>(out _, out dynamic carCon, out GameObject templates);
+		EndScreen(con);
+		GameObject p = ((Camera)con.cam).transform.parent.gameObject;
+
+		// the player's car carries the net
+		GameObject main = ((GameObject[])carCon.carMains)[0];
+		var ami = main.AddComponent<amiSwing>();
+		ami.lrChanger = Obj("lrChanger", main);
+		ami.hand = Obj("hand", ami.lrChanger, new Vector3(0.5f, 0.5f, 0));
+		ami.ami = Solid("ami", ami.hand, "Untagged", 0.5f, 0.5f, false);
+
+		// the opening: the cage ahead of the car on the road at z = 10, the car that hits it, and the camera's mark
+		var kago = Obj("kago", null, new Vector3(0, 0, 10)).AddComponent<openKago>();
+		kago.kagoL = Solid("kagoL", kago.gameObject, "Untagged", 0.1f, 1, false);
+		kago.kagoR = Solid("kagoR", kago.gameObject, "Untagged", 0.1f, 1, false);
+		kago.kagoB = Solid("kagoB", kago.gameObject, "Untagged", 0.1f, 1, false);
+		con.csKago = kago;
+		var cam = Obj("opCamPos", null, new Vector3(4, 3, 4));
+		cam.transform.localRotation = Quaternion.Euler(20, -45, 0);
+		con.opCamPos = cam;
+		con.hikinigeCar = Solid("hikinigeCar", null, "Untagged", 1, 1, false);
+		con.opHikiHitPos1 = Obj("opHikiHitPos1", null, new Vector3(-20, 0, 11));
+		con.opHikiHitPos2 = Obj("opHikiHitPos2", null, new Vector3(-1, 0, 11));
+		con.opHikiHitPos3 = Obj("opHikiHitPos3", null, new Vector3(-3, 0, 11));
+
+		// ten chicks in the cage
+		GameObject flock = Obj("hiyokos", null, new Vector3(0, 0, 10));
+		var chicks = new hiyoko[10];
+		for (int i = 0; i < chicks.Length; i++)
+		{
+			var h = Solid("hiyoko", flock, "hiyoko", 0.3f, 0.3f).AddComponent<hiyoko>();
+			h.transform.localPosition = new Vector3(-0.4f + 0.2f * (i % 5), 0.16f, i < 5 ? -0.2f : 0.2f);
+			h.wingL = Obj("wingL", h.gameObject);
+			h.wingR = Obj("wingR", h.gameObject);
+			h.regL = Obj("regL", h.gameObject);
+			h.regR = Obj("regR", h.gameObject);
+			h.particle = Particles("particle", h.gameObject);
+			h.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+			chicks[i] = h;
+		}
+		con.csHiyokos = chicks;
+		con.parHiyokoGet = Particles("parHiyokoGet", p);
+	}
+}
