@@ -137,12 +137,14 @@ public static class Host
 	{
 		var s = new StringBuilder();
 		s.Append("scene ").Append(StandInEngine.SceneName).Append('\n');
-		foreach (var kv in StandInEngine.Prefs.OrderBy(kv => kv.Key)) s.Append("pref ").Append(kv.Key).Append('=').Append(kv.Value).Append('\n');
+		foreach (var kv in StandInEngine.Prefs.OrderBy(kv => kv.Key)) s.Append("pref ").Append(kv.Key).Append('=').Append(kv.Value.ToString().Replace("\n", "\\n")).Append('\n');
 		foreach (var g in StandInEngine.Live().Where(Active))
 		{
 			string text = g.GetComponent<Text>()?.text ?? g.GetComponent<GUIText>()?.text;
 			if (text != null) s.Append("text ").Append(g.name).Append(": ").Append(text.Replace("\n", "\\n")).Append('\n');
 		}
+		Image banner = GameObject.Find("banner")?.GetComponent<Image>();
+		if (banner != null) s.Append("banner ").Append(banner.sprite == null ? "none" : banner.sprite.name ?? "background").Append(' ').Append(banner.color).Append('\n');
 		GameObject p = Player;
 		if (p != null) s.Append("player ").Append(p.transform.position).Append(" yaw ").Append(p.transform.rotation.eulerAngles.y.ToString("F1")).Append('\n');
 		foreach (var grp in StandInEngine.Live().Where(Active).GroupBy(g => g.name).OrderBy(g => g.Key, StringComparer.Ordinal))

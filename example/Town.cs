@@ -121,6 +121,27 @@ public static partial class Scenes
 		return g;
 	}
 
+	/// <summary>The AdAndroid object with its banner parts; the banner lies over the inputter.</summary>
+	static AdAndroid Ads(RectTransform back, RectTransform front, GameObject canvas)
+	{
+		var ad = Obj("AdAndroid").AddComponent<AdAndroid>();
+		ad.AppNo = "36";
+		ad.Admob_Banner = "admob-banner";
+		ad.Admob_InterS = "admob-interstitial";
+		ad.imb_pid = "imb-publisher";
+		ad.imb_mid = "imb-media";
+		ad.imb_sid = "imb-spot";
+		ad.csNendAdBnr = Obj("NendAdBanner", ad.gameObject).AddComponent<NendUnityPlugin.AD.NendAdBanner>();
+		ad.MyBannerBack = back;
+		ad.MyBannerFront = front;
+		ad.bannerImg = Img("banner", canvas, 0, 0, W, 90);
+		ad.bannerBtn = ad.bannerImg.gameObject.AddComponent<BannerInputter>();
+		ad.bannerBtn.callObject = ad.gameObject;
+		ad.bannerBtn.methodName = "ClickTelvorioBanner";
+		ad.backGroundBanners = Sps(6, 640, 100);
+		return ad;
+	}
+
 	/// <summary>
 	/// The player "MyCar" with the scene's controller, objCtrler and carCtrler, its camera, the GUI, the
 	/// inputter, and the town's templates. Returns the controller (its fields are wired by name).
@@ -160,6 +181,7 @@ public static partial class Scenes
 		Img("ButtonBack", cv, 40, 1100, 140, 140);
 		con.MyBannerBack = Rect("MyBannerBack", cv, 0, 0, 0, 110);
 		con.MyBannerFront = Rect("MyBannerFront", cv, 0, 0, 0, 90);
+		con.csAd = Ads(con.MyBannerBack, con.MyBannerFront, cv);
 
 		obj.parentGo = Obj("Town");
 		var earth = Obj("earth");

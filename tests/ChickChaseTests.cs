@@ -95,12 +95,15 @@ public class ChickChaseTests
 			Assert.Equal(Vector3.Distance(h.transform.position, Host.Player.transform.position) > 10f, h.particle.enableEmission);
 
 		var chick = Chicks[0];
+		chick.transform.position = new Vector3(0.3f, 0, 10.3f);	// on a crossing, well inside the lanes
+		Game.Frames(1);
 		var car = Game.Named("Car(Clone)").Concat(Game.Named("Truck(Clone)")).First();
 		chick.gameObject.SendMessage("OnTriggerEnter", car.GetComponent<BoxCollider>());
 		float yaw = chick.transform.rotation.eulerAngles.y;
-		Game.Frames(30);
+		Game.Frames(5);
+		Assert.Equal(90f, System.MathF.Abs(Mathf.DeltaAngle(yaw, chick.transform.rotation.eulerAngles.y)), 0);	// spins at 1080 degrees a second
+		Game.Frames(25);
 		Assert.True(chick.transform.position.y > 0.3f);
-		Assert.NotEqual(yaw, chick.transform.rotation.eulerAngles.y, 0);
 		Game.Frames(100);
 		Assert.Equal(0f, chick.transform.position.y, 1);
 	}

@@ -1,5 +1,5 @@
 // Stand-in for the nend plug-in (NendUnityPlugin.AD / NendUnityPlugin.Common). No ad network can be
-// reached here: unless AdStandIn.Fill is set, Show raises AdFailedToReceive.
+// reached here: unless AdStandIn.Fill is set, a shown banner raises AdFailedToReceive on the next frame.
 using System;
 using UnityEngine;
 
@@ -20,8 +20,14 @@ namespace NendUnityPlugin.AD
 		public event EventHandler AdLoaded, AdReceived, AdClicked, AdBacked;
 		public event EventHandler<NendAdErrorEventArgs> AdFailedToReceive;
 
-		public void Show()
+		bool shown;
+
+		public void Show() => shown = true;
+
+		void Update()
 		{
+			if (!shown) return;
+			shown = false;
 			if (AdStandIn.Fill)
 			{
 				AdLoaded?.Invoke(this, EventArgs.Empty);
@@ -30,6 +36,6 @@ namespace NendUnityPlugin.AD
 			else AdFailedToReceive?.Invoke(this, new NendAdErrorEventArgs { Message = "No fill" });
 		}
 
-		public void Hide() { }
+		public void Hide() => shown = false;
 	}
 }

@@ -9,6 +9,7 @@ namespace UnityEngine
 {
 	public sealed class WWW
 	{
+		readonly string url;
 		byte[] body;
 
 		public bool isDone => true;
@@ -18,6 +19,7 @@ namespace UnityEngine
 
 		public WWW(string url)
 		{
+			this.url = url;
 			var handler = new HttpClientHandler();
 			string proxy = Environment.GetEnvironmentVariable("http_proxy");
 			if (!string.IsNullOrEmpty(proxy)) handler.Proxy = new WebProxy(proxy);
@@ -34,14 +36,14 @@ namespace UnityEngine
 			catch (Exception e) { error = e.Message; }
 		}
 
-		/// <summary>The downloaded image: its size is read from the PNG header.</summary>
+		/// <summary>The downloaded image: its size is read from the PNG header; it is named by its URL.</summary>
 		public Texture2D textureNonReadable
 		{
 			get
 			{
 				if (body == null || body.Length < 24 || body[1] != 'P' || body[2] != 'N' || body[3] != 'G') return null;
 				int W(int i) => body[i] << 24 | body[i + 1] << 16 | body[i + 2] << 8 | body[i + 3];
-				return new Texture2D(W(16), W(20));
+				return new Texture2D(W(16), W(20)) { name = url };
 			}
 		}
 	}
