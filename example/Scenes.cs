@@ -50,7 +50,7 @@ public static partial class Scenes
 		return Rect(name, null, 0, 0, W, H).gameObject.AddComponent<Canvas>();
 	}
 
-	static Sprite Sp(float w = 128, float h = 128) => Sprite.Create(new Texture2D((int)w, (int)h), new UnityEngine.Rect(0, 0, w, h), Vector2.zero);
+	static Sprite Sp(float w = 128, float h = 128) => Sprite.Create(new Texture2D((int)w, (int)h, TextureFormat.ARGB32, false), new UnityEngine.Rect(0, 0, w, h), Vector2.zero);
 
 	static Sprite[] Sps(int n, float w = 128, float h = 128)
 	{

@@ -5,10 +5,7 @@ using UnityEngine;
 
 namespace NendUnityPlugin.Common
 {
-	public sealed class NendAdErrorEventArgs : EventArgs
-	{
-		public string Message { get; set; }
-	}
+	public sealed class NendAdErrorEventArgs : EventArgs { }
 }
 
 namespace NendUnityPlugin.AD
@@ -33,7 +30,7 @@ namespace NendUnityPlugin.AD
 				AdLoaded?.Invoke(this, EventArgs.Empty);
 				AdReceived?.Invoke(this, EventArgs.Empty);
 			}
-			else AdFailedToReceive?.Invoke(this, new NendAdErrorEventArgs { Message = "No fill" });
+			else AdFailedToReceive?.Invoke(this, new NendAdErrorEventArgs());
 		}
 
 		public void Hide() => shown = false;

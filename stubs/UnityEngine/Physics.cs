@@ -1,5 +1,5 @@
 // Stand-in for Unity's physics: no solver. Raycasts find nothing, collisions come from the host, and a
-// Rigidbody integrates its own forces, gravity and drag each fixed step, kept at y >= 0. Not the engine.
+// non-kinematic Rigidbody integrates its own forces, gravity and drag each fixed step, kept at y >= 0. Not the engine.
 namespace UnityEngine
 {
 	public enum ForceMode { Acceleration, Impulse }
@@ -44,7 +44,6 @@ namespace UnityEngine
 	{
 		public float drag;
 		public float angularDrag = 0.05f;
-		public bool useGravity = true;
 		public bool isKinematic;
 		public Vector3 velocity;
 		public Vector3 angularVelocity;
@@ -57,7 +56,7 @@ namespace UnityEngine
 		internal void Step(float dt)
 		{
 			if (isKinematic) return;
-			if (useGravity) velocity += Vector3.up * (-9.81f * dt);
+			velocity += Vector3.up * (-9.81f * dt);
 			velocity *= Mathf.Max(0f, 1f - drag * dt);
 			angularVelocity *= Mathf.Max(0f, 1f - angularDrag * dt);
 			Vector3 p = transform.position + velocity * dt;

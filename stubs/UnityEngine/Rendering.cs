@@ -21,8 +21,7 @@ namespace UnityEngine
 	{
 		public int width { get; }
 		public int height { get; }
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-		public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
+		public Texture2D(int width, int height, TextureFormat format, bool mipChain) { this.width = width; this.height = height; }
 		public void SetPixel(int x, int y, Color color) { }
 		public void Apply() { }
 	}

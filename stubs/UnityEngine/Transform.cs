@@ -32,7 +32,7 @@ namespace UnityEngine
 
 		public Vector3 forward => rotation * Vector3.forward;
 		public Vector3 up => rotation * Vector3.up;
-		public Vector3 right => rotation * Vector3.right;
+		internal Vector3 right => rotation * Vector3.right;
 
 		internal virtual void CopyPose(Transform s) { lp = s.lp; lr = s.lr; ls = s.ls; }
 

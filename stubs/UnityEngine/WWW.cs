@@ -43,7 +43,7 @@ namespace UnityEngine
 			{
 				if (body == null || body.Length < 24 || body[1] != 'P' || body[2] != 'N' || body[3] != 'G') return null;
 				int W(int i) => body[i] << 24 | body[i + 1] << 16 | body[i + 2] << 8 | body[i + 3];
-				return new Texture2D(W(16), W(20)) { name = url };
+				return new Texture2D(W(16), W(20), TextureFormat.ARGB32, false) { name = url };
 			}
 		}
 	}
