@@ -41,16 +41,17 @@ public static class Host
 			StandInEngine.PressKey(KeyCode.Escape);
 			return "back key\n";
 		case "hit":
-			return Hit(a[1]);
+			return Hit(line.Trim().Substring(a[0].Length).TrimStart());
 		case "print":
 			return Print();
 		}
 		return "unknown command: " + line + "\n";
 	}
 
-	/// <summary>A UI Button press: METHOD on the live component that has it.</summary>
+	/// <summary>A UI Button press: the shown button named METHOD calls METHOD on the live component that has it.</summary>
 	static string Click(string method)
 	{
+		if (!StandInEngine.Live().Any(g => g.name == method && Active(g))) return "no button " + method + " is shown\n";
 		foreach (var g in StandInEngine.Live())
 			foreach (var c in StandInEngine.Components(g))
 			{
