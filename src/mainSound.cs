@@ -47,7 +47,7 @@ public class mainSound : MonoBehaviour {
 		}
 	}
 	public void StopSoundSE(){
-		as2.Stop();
+		as1.Stop();
 	}
 	public void StopSoundSE2(){
 		as2.Stop();

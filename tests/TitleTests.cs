@@ -42,6 +42,11 @@ public class TitleTests
 			Assert.Equal(volumes[i], snd.as2.volume);
 			Assert.Same(c.spSe[(i + 1) % 4], c.imgSe.sprite);
 		}
+		snd.PlaySoundSE(0);
+		snd.PlaySoundSE2(1);
+		snd.StopSoundSE();	// stops the first source's effect, not the second's
+		Assert.False(snd.as1.isPlaying);
+		Assert.True(snd.as2.isPlaying);
 		Assert.True(c.asBgm.isPlaying);
 		Game.Run("click ButtonBGM");
 		Assert.False(c.asBgm.isPlaying);
