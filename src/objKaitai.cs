@@ -78,13 +78,14 @@ public class objKaitai : MonoBehaviour {
 	private float uDown;
 	void Update ()
 	{
-		// isDestroy is set only by triangles already falling, so it stays true only when all of
-		// them have passed -300.
+		// isDestroy is cleared by any triangle still waiting or above -300, so it stays true only
+		// when all of them have passed -300.
+		isDestroy = true;
 		for(ui = 0;ui<v3s.Length;ui++){
 			if(v3s[ui].x>0f){
 			v3s[ui].x -= Time.deltaTime;
+			isDestroy = false;
 			}else{
-			isDestroy = true;
 			v3s[ui].y += 9.8f*0.01f * Time.deltaTime;
 			
 			// Spins the triangle about its own centre around Y, then moves the centre down with

@@ -65,8 +65,9 @@ public class DemolitionTests
 		Assert.Equal(start, m.vertices);
 		Game.Frames(120);
 		Assert.True(m.vertices.Max(v => v.y) < start.Max(v => v.y));
-		Game.Frames(60 * 15);
+		for (int k = 0; k < 60 * 15 && piece != null; k++) Game.Frames(1);
 		Assert.Empty(Game.Named("objKaitai"));
+		Assert.All(m.vertices, v => Assert.True(v.y <= -300f));	// gone only once every triangle has fallen
 
 		Game.Run("hit Ferris", "hit Windmill");
 		Assert.Equal(8 + 2, Game.Named("objKaitai").Length);
