@@ -88,7 +88,7 @@ public class hiyoko : MonoBehaviour {
 	/// heading 0 or 2 gives cell 2.
 	/// </summary>
 	int getXZpos(){
-		return vec0123 == 0 || vec0123 == 2 ? (int)(transform.position.z / 10f) : (int)(transform.position.x / 10f);
+		return vec0123 == 0 || vec0123 == 2 ? Mathf.FloorToInt(transform.position.z / 10f) : Mathf.FloorToInt(transform.position.x / 10f);
 	}
 	void getXZpos(ref int x,ref int z){
 		x = (int)(transform.position.x / 10f);
@@ -289,10 +289,10 @@ public class hiyoko : MonoBehaviour {
 			mypos.y = uDeg * 0.05f;
 		}
 		transform.position = mypos;
-		// Offset inside the 10-unit cell; the % operator keeps the sign, which is why the bounds
+		// Signed offset from the nearest road line (every 10 units), from -5 to 5, so the bounds
 		// are checked on both sides.
-		uV.x = mypos.x % 10f;
-		uV.z = mypos.z % 10f;
+		uV.x = (mypos.x % 10f + 15f) % 10f - 5f;
+		uV.z = (mypos.z % 10f + 15f) % 10f - 5f;
 
 		switch (vec0123) {
 		case 0:

@@ -94,6 +94,17 @@ public class ChickChaseTests
 		foreach (var h in Chicks)
 			Assert.Equal(Vector3.Distance(h.transform.position, Host.Player.transform.position) > 10f, h.particle.enableEmission);
 
+		// one walking along x just short of the road line z = 10 keeps its heading
+		var walker = Chicks.Skip(1).First(h => Game.Field<int>(h, "vec0123") % 2 == 1);
+		walker.transform.position = new Vector3(Mathf.FloorToInt(walker.transform.position.x / 10f) * 10 + 5, 0, 9.5f);
+		Game.Frames(1);
+		float heading = walker.transform.rotation.eulerAngles.y;
+		for (int k = 0; k < 30; k++)
+		{
+			Game.Frames(1);
+			Assert.Equal(heading, walker.transform.rotation.eulerAngles.y);
+		}
+
 		var chick = Chicks[0];
 		chick.transform.position = new Vector3(0.3f, 0, 10.3f);	// on a crossing, well inside the lanes
 		Game.Frames(1);
