@@ -88,14 +88,14 @@ public class AdAndroid : MonoBehaviour
 		//ネット確認用背景をセット
 		BannerBase(false);
 
+		isJp = (Application.systemLanguage.ToString() != "Japanese" )? false: true;
+
 		// Offline: priorityList stays null and no interstitial is created; AdEnd and Backkey allow
 		// for this.
 		if( Application.internetReachability == NetworkReachability.NotReachable ){
 			BannerBase(true);
 			return;
 		}
-
-		isJp = (Application.systemLanguage.ToString() != "Japanese" )? false: true;
 
 		priorityList = new List<string>();
 		isBackKey = false;
