@@ -22,7 +22,7 @@ public class amiSwing : MonoBehaviour {
 		amiQueBase = ami.transform.localRotation;
 
 		handQueBase2 = Quaternion.Euler(handQueBase.eulerAngles.x,-73f,handQueBase.eulerAngles.z);
-		amiQueBase2 = Quaternion.Euler(amiQueBase2.eulerAngles.x,-25f,25f);
+		amiQueBase2 = Quaternion.Euler(amiQueBase.eulerAngles.x,-25f,25f);
 		
 		initPos();
 	}
