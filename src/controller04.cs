@@ -170,6 +170,7 @@ public class controller04 : MonoBehaviour
 		{
 			cam.transform.parent		= transform;
 			asBgm.Stop();
+			opTm		= 0;
 			isOpening	= 1;
 			return;
 		}
