@@ -159,7 +159,7 @@ public class controller02 : MonoBehaviour
         p.setIcon(getTargetSprite());
         if (p.isRoadIcon)
         {
-            for (int i = 0; i < Random.Range(0, 4); i++)
+            for (int i = 0, n = Random.Range(0, 4); i < n; i++)
             {
                 p.rotateIcon();
             }
@@ -712,6 +712,7 @@ public class controller02 : MonoBehaviour
                     {
                         rectTEyeMark.gameObject.SetActive(false);
                     }
+                    tx2 = ty2 = -1;
                 }
             }
         }
@@ -741,6 +742,7 @@ public class controller02 : MonoBehaviour
                     {
                         rectTEyeMark.gameObject.SetActive(false);
                     }
+                    tx2 = ty2 = -1;
                 }
             }
         }
@@ -784,7 +786,7 @@ public class controller02 : MonoBehaviour
                 {
                     csMainSound.PlaySoundSE(6);
                     touchPanel.SetBoard(tx, ty);
-                    myPanelSet.Add(touchPanel);
+                    if (!myPanelSet.Contains(touchPanel)) myPanelSet.Add(touchPanel);
                     isSort = true;
                 }
             }
@@ -797,7 +799,7 @@ public class controller02 : MonoBehaviour
                 {
                     csMainSound.PlaySoundSE(6);
                     touchPanel.SetBoard(tx, ty);
-                    myPanelSet.Add(touchPanel);
+                    if (!myPanelSet.Contains(touchPanel)) myPanelSet.Add(touchPanel);
                     isSort = true;
                     //ゲーム画面のボタン
                     isBtnKaitai = true;
