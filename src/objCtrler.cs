@@ -278,6 +278,8 @@ public class objCtrler : MonoBehaviour
 		{
 			hitIdCount[_id] = 1;
 		}
+		// A new hit restarts the bounce instead of running a second one beside it.
+		hitLst.RemoveAll( h => h.gid == _id );
 		
 		if( g.tag == "hitobj_updown" ) {
 			// The threshold is the hit count that collapses the object: here the fifth hit

@@ -274,6 +274,8 @@ public class objCtrler03 : MonoBehaviour
 		
 		if(g.tag=="hitobj_car"){
 			con.csMainSound.PlaySoundSE(3);
+			// A new hit restarts the bounce instead of running a second one beside it.
+			hitLst.RemoveAll(h => h.gid == g.GetInstanceID());
 			hitLst.Add(new hitUpdown(g));
 			return false;
 		}else if(g.tag=="hitobj_roll"){

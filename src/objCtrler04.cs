@@ -234,6 +234,8 @@ public class objCtrler04 : MonoBehaviour {
 		} else {
 			hitIdCount.Add(id,1);
 		}
+		// A new hit restarts the bounce instead of running a second one beside it.
+		hitLst.RemoveAll (h => h.gid == id);
 
 		if(g.tag =="hitobj_updown"){
 			// The number of hits needed to destroy depends on the tag: 5, 6, 10, or 3 for lamps.
