@@ -315,7 +315,7 @@ public class carCtrler03 : MonoBehaviour
 						// cars keep to the left.
 						carInfo[ ui ].curvePoint = carInfo[ ui ].centerV + Vector3.back*_RoadCenterLength + Vector3.left*_RoadCenterLength;
 						carInfo[ ui ].curveDeg = 0f;
-						carInfo[ ui ].curveDegAdd = 1.5707963705062866f;
+						carInfo[ ui ].curveDegAdd = Mathf.PI/2;
 						carInfo[ ui ].curveLength = 0.5f;
 						carInfo[ ui ].curveTime = 1f;
 						carInfo[ ui ].curveTimeMax = 1f;
@@ -326,8 +326,8 @@ public class carCtrler03 : MonoBehaviour
 						carInfo[ ui ].srcQue = carInfo[ ui ].car.transform.rotation;
 						carInfo[ ui ].dstQue = Quaternion.Euler( 0f, 90f, 0f );
 						carInfo[ ui ].curvePoint = carInfo[ ui ].centerV + Vector3.back*_RoadCenterLength + Vector3.right*_RoadCenterLength;
-						carInfo[ ui ].curveDeg = 3.14159274101257324f;
-						carInfo[ ui ].curveDegAdd = -0.785398185253143310546875f;
+						carInfo[ ui ].curveDeg = Mathf.PI;
+						carInfo[ ui ].curveDegAdd = -Mathf.PI/4;
 						carInfo[ ui ].curveLength = 1.5f;
 						carInfo[ ui ].curveTime = 2f;
 						carInfo[ ui ].curveTimeMax = 2f;
@@ -348,8 +348,8 @@ public class carCtrler03 : MonoBehaviour
 						carInfo[ ui ].srcQue = carInfo[ ui ].car.transform.rotation;
 						carInfo[ ui ].dstQue = Quaternion.Euler( 0f, 0f, 0f );
 						carInfo[ ui ].curvePoint = carInfo[ ui ].centerV + Vector3.forward*_RoadCenterLength + Vector3.left*_RoadCenterLength;
-						carInfo[ ui ].curveDeg = 4.71238899230957031f;
-						carInfo[ ui ].curveDegAdd = 1.5707963705062866f;
+						carInfo[ ui ].curveDeg = Mathf.PI*1.5f;
+						carInfo[ ui ].curveDegAdd = Mathf.PI/2;
 						carInfo[ ui ].curveLength = 0.5f;
 						carInfo[ ui ].curveTime = 1f;
 						carInfo[ ui ].curveTimeMax = 1f;
@@ -361,8 +361,8 @@ public class carCtrler03 : MonoBehaviour
 						carInfo[ ui ].srcQue = carInfo[ ui ].car.transform.rotation;
 						carInfo[ ui ].dstQue = Quaternion.Euler( 0f, 180f, 0f );
 						carInfo[ ui ].curvePoint = carInfo[ ui ].centerV + Vector3.back* _RoadCenterLength + Vector3.left*_RoadCenterLength;
-						carInfo[ ui ].curveDeg = 1.5707963705062866f;
-						carInfo[ ui ].curveDegAdd = -0.785398185253143310546875f;
+						carInfo[ ui ].curveDeg = Mathf.PI/2;
+						carInfo[ ui ].curveDegAdd = -Mathf.PI/4;
 						carInfo[ ui ].curveLength = 1.5f;
 						carInfo[ ui ].curveTime = 2f;
 						carInfo[ ui ].curveTimeMax = 2f;
@@ -383,8 +383,8 @@ public class carCtrler03 : MonoBehaviour
 						carInfo[ ui ].srcQue = carInfo[ ui ].car.transform.rotation;
 						carInfo[ ui ].dstQue = Quaternion.Euler( 0f, 180f, 0f );
 						carInfo[ ui ].curvePoint = carInfo[ ui ].centerV + Vector3.back*_RoadCenterLength + Vector3.right*_RoadCenterLength;
-						carInfo[ ui ].curveDeg = 1.5707963705062866f;
-						carInfo[ ui ].curveDegAdd = 1.5707963705062866f;
+						carInfo[ ui ].curveDeg = Mathf.PI/2;
+						carInfo[ ui ].curveDegAdd = Mathf.PI/2;
 						carInfo[ ui ].curveLength = 0.5f;
 						carInfo[ ui ].curveTime = 1f;
 						carInfo[ ui ].curveTimeMax = 1f;
@@ -395,8 +395,8 @@ public class carCtrler03 : MonoBehaviour
 						carInfo[ ui ].srcQue = carInfo[ ui ].car.transform.rotation;
 						carInfo[ ui ].dstQue = Quaternion.Euler( 0f, 0f, 0f );
 						carInfo[ ui ].curvePoint = carInfo[ ui ].centerV + Vector3.forward* _RoadCenterLength + Vector3.right* _RoadCenterLength;
-						carInfo[ ui ].curveDeg = 4.71238899230957031f;
-						carInfo[ ui ].curveDegAdd = -0.785398185253143310546875f;
+						carInfo[ ui ].curveDeg = Mathf.PI*1.5f;
+						carInfo[ ui ].curveDegAdd = -Mathf.PI/4;
 						carInfo[ ui ].curveLength = 1.5f;
 						carInfo[ ui ].curveTime = 2f;
 						carInfo[ ui ].curveTimeMax = 2f;
@@ -417,8 +417,8 @@ public class carCtrler03 : MonoBehaviour
 						carInfo[ ui ].srcQue = carInfo[ ui ].car.transform.rotation;
 						carInfo[ ui ].dstQue = Quaternion.Euler( 0f, 90f, 0f );
 						carInfo[ ui ].curvePoint = carInfo[ ui ].centerV + Vector3.forward* _RoadCenterLength + Vector3.right* _RoadCenterLength;
-						carInfo[ ui ].curveDeg = 3.14159274101257324f;
-						carInfo[ ui ].curveDegAdd = 1.5707963705062866f;
+						carInfo[ ui ].curveDeg = Mathf.PI;
+						carInfo[ ui ].curveDegAdd = Mathf.PI/2;
 						carInfo[ ui ].curveLength = 0.5f;
 						carInfo[ ui ].curveTime = 1f;
 						carInfo[ ui ].curveTimeMax = 1f;
@@ -430,7 +430,7 @@ public class carCtrler03 : MonoBehaviour
 						carInfo[ ui ].dstQue = Quaternion.Euler( 0f, 270f, 0f );
 						carInfo[ ui ].curvePoint = carInfo[ ui ].centerV + Vector3.forward* _RoadCenterLength + Vector3.left* _RoadCenterLength;
 						carInfo[ ui ].curveDeg = 0f;
-						carInfo[ ui ].curveDegAdd = -0.785398185253143310546875f;
+						carInfo[ ui ].curveDegAdd = -Mathf.PI/4;
 						carInfo[ ui ].curveLength = 1.5f;
 						carInfo[ ui ].curveTime = 2f;
 						carInfo[ ui ].curveTimeMax = 2f;
@@ -464,7 +464,7 @@ public class carCtrler03 : MonoBehaviour
 					// -pi/3 rad/s, which is a half circle.
 					carInfo[ ui ].curvePoint = carInfo[ ui ].centerV + Vector3.back* _RoadEdgeLength + Vector3.zero;
 					carInfo[ ui ].curveDeg = 0f;
-					carInfo[ ui ].curveDegAdd = -1.047197580337524f;
+					carInfo[ ui ].curveDegAdd = -Mathf.PI/3;
 					carInfo[ ui ].curveLength = 0.5f;
 					carInfo[ ui ].curveTime = 3f;
 					carInfo[ ui ].curveTimeMax = 3f;
@@ -488,8 +488,8 @@ public class carCtrler03 : MonoBehaviour
 				if ( roadInfo[ carInfo[ ui ].nowRoadInfoPos ].connectW == 0 || mpos < 0 || mpos >= maxRoadInfo )
 				{
 					carInfo[ ui ].curvePoint = carInfo[ ui ].centerV + Vector3.left* _RoadEdgeLength + Vector3.zero;
-					carInfo[ ui ].curveDeg = 4.71238899230957031f;
-					carInfo[ ui ].curveDegAdd = -1.047197580337524f;
+					carInfo[ ui ].curveDeg = Mathf.PI*1.5f;
+					carInfo[ ui ].curveDegAdd = -Mathf.PI/3;
 					carInfo[ ui ].curveLength = 0.5f;
 					carInfo[ ui ].curveTime = 3f;
 					carInfo[ ui ].curveTimeMax = 3f;
@@ -511,8 +511,8 @@ public class carCtrler03 : MonoBehaviour
 				if ( roadInfo[ carInfo[ ui ].nowRoadInfoPos ].connectE == 0 || mpos < 0 || mpos >= maxRoadInfo )
 				{
 					carInfo[ ui ].curvePoint = carInfo[ ui ].centerV + Vector3.right* _RoadEdgeLength + Vector3.zero;
-					carInfo[ ui ].curveDeg = 1.5707963705062866f;
-					carInfo[ ui ].curveDegAdd = -1.047197580337524f;
+					carInfo[ ui ].curveDeg = Mathf.PI/2;
+					carInfo[ ui ].curveDegAdd = -Mathf.PI/3;
 					carInfo[ ui ].curveLength = 0.5f;
 					carInfo[ ui ].curveTime = 3f;
 					carInfo[ ui ].curveTimeMax = 3f;
@@ -535,8 +535,8 @@ public class carCtrler03 : MonoBehaviour
 				if ( roadInfo[ carInfo[ ui ].nowRoadInfoPos ].connectN == 0 || mpos < 0 || mpos >= maxRoadInfo )
 				{
 					carInfo[ ui ].curvePoint = carInfo[ ui ].centerV + Vector3.forward* _RoadEdgeLength + Vector3.zero;
-					carInfo[ ui ].curveDeg = 3.14159274101257324f;
-					carInfo[ ui ].curveDegAdd = -1.047197580337524f;
+					carInfo[ ui ].curveDeg = Mathf.PI;
+					carInfo[ ui ].curveDegAdd = -Mathf.PI/3;
 					carInfo[ ui ].curveLength = 0.5f;
 					carInfo[ ui ].curveTime = 3f;
 					carInfo[ ui ].curveTimeMax = 3f;

@@ -313,7 +313,7 @@ public class carCtrler04 : MonoBehaviour
 				// Left turn: quarter circle of radius 0.5 in 1 s, so the rate is pi/2 rad/s
 				// (1.5708). Right turn: radius 1.5 in 2 s at -pi/4 rad/s (-0.7854), which again
 				// makes a quarter turn.
-				carInfo[ui].curveDegAdd	= 1.5707964f;
+				carInfo[ui].curveDegAdd	= Mathf.PI / 2;
 				carInfo[ui].curveLength = 0.5f;
 				carInfo[ui].curveTime = 1f;
 				carInfo[ui].curveTimeMax = 1f;
@@ -327,7 +327,7 @@ public class carCtrler04 : MonoBehaviour
 				carInfo[ui].dstQue = Quaternion.Euler( 0, 90, 0 );
 				carInfo[ui].curvePoint = carInfo[ui].centerV + Vector3.back*_RoadCenterLength + Vector3.right*_RoadCenterLength;
 				carInfo[ui].curveDeg = Mathf.PI;
-				carInfo[ui].curveDegAdd = -0.7853982f;
+				carInfo[ui].curveDegAdd = -Mathf.PI / 4;
 				carInfo[ui].curveLength = 1.5f;
 				carInfo[ui].curveTime = 2f;
 				carInfo[ui].curveTimeMax = 2f;
@@ -349,8 +349,8 @@ public class carCtrler04 : MonoBehaviour
 				carInfo[ui].srcQue = carInfo[ui].car.transform.rotation;
 				carInfo[ui].dstQue = Quaternion.Euler( 0, 0, 0 );
 				carInfo[ui].curvePoint = carInfo[ui].centerV + Vector3.forward*_RoadCenterLength + Vector3.left*_RoadCenterLength;
-				carInfo[ui].curveDeg = 4.712389f;
-				carInfo[ui].curveDegAdd = 1.5707964f;
+				carInfo[ui].curveDeg = Mathf.PI * 1.5f;
+				carInfo[ui].curveDegAdd = Mathf.PI / 2;
 				carInfo[ui].curveLength = 0.5f;
 				carInfo[ui].curveTime = 1f;
 				carInfo[ui].curveTimeMax = 1f;
@@ -363,8 +363,8 @@ public class carCtrler04 : MonoBehaviour
 				carInfo[ui].srcQue = carInfo[ui].car.transform.rotation;
 				carInfo[ui].dstQue = Quaternion.Euler( 0, 180, 0 );
 				carInfo[ui].curvePoint = carInfo[ui].centerV + Vector3.back*_RoadCenterLength + Vector3.left*_RoadCenterLength;
-				carInfo[ui].curveDeg = 1.5707964f;
-				carInfo[ui].curveDegAdd = -0.7853982f;
+				carInfo[ui].curveDeg = Mathf.PI / 2;
+				carInfo[ui].curveDegAdd = -Mathf.PI / 4;
 				carInfo[ui].curveLength = 1.5f;
 				carInfo[ui].curveTime = 2f;
 				carInfo[ui].curveTimeMax = 2f;
@@ -386,8 +386,8 @@ public class carCtrler04 : MonoBehaviour
 				carInfo[ui].srcQue = carInfo[ui].car.transform.rotation;
 				carInfo[ui].dstQue = Quaternion.Euler( 0, 180, 0 );
 				carInfo[ui].curvePoint = carInfo[ui].centerV + Vector3.back*_RoadCenterLength + Vector3.right*_RoadCenterLength;
-				carInfo[ui].curveDeg = 1.5707964f;
-				carInfo[ui].curveDegAdd = 1.5707964f;
+				carInfo[ui].curveDeg = Mathf.PI / 2;
+				carInfo[ui].curveDegAdd = Mathf.PI / 2;
 				carInfo[ui].curveLength = 0.5f;
 				carInfo[ui].curveTime = 1f;
 				carInfo[ui].curveTimeMax = 1f;
@@ -400,8 +400,8 @@ public class carCtrler04 : MonoBehaviour
 				carInfo[ui].srcQue = carInfo[ui].car.transform.rotation;
 				carInfo[ui].dstQue = Quaternion.Euler( 0, 0, 0 );
 				carInfo[ui].curvePoint = carInfo[ui].centerV + Vector3.forward*_RoadCenterLength + Vector3.right*_RoadCenterLength;
-				carInfo[ui].curveDeg = 4.712389f;
-				carInfo[ui].curveDegAdd = -0.7853982f;
+				carInfo[ui].curveDeg = Mathf.PI * 1.5f;
+				carInfo[ui].curveDegAdd = -Mathf.PI / 4;
 				carInfo[ui].curveLength = 1.5f;
 				carInfo[ui].curveTime = 2f;
 				carInfo[ui].curveTimeMax = 2f;
@@ -424,7 +424,7 @@ public class carCtrler04 : MonoBehaviour
 				carInfo[ui].dstQue = Quaternion.Euler( 0, 90, 0 );
 				carInfo[ui].curvePoint = carInfo[ui].centerV + Vector3.forward*_RoadCenterLength + Vector3.right*_RoadCenterLength;
 				carInfo[ui].curveDeg = Mathf.PI;
-				carInfo[ui].curveDegAdd = 1.5707964f;
+				carInfo[ui].curveDegAdd = Mathf.PI / 2;
 				carInfo[ui].curveLength = 0.5f;
 				carInfo[ui].curveTime = 1f;
 				carInfo[ui].curveTimeMax = 1f;
@@ -438,7 +438,7 @@ public class carCtrler04 : MonoBehaviour
 				carInfo[ui].dstQue = Quaternion.Euler( 0, 270, 0 );
 				carInfo[ui].curvePoint = carInfo[ui].centerV + Vector3.forward*_RoadCenterLength + Vector3.left*_RoadCenterLength;
 				carInfo[ui].curveDeg = 0f;
-				carInfo[ui].curveDegAdd = -0.7853982f;
+				carInfo[ui].curveDegAdd = -Mathf.PI / 4;
 				carInfo[ui].curveLength = 1.5f;
 				carInfo[ui].curveTime = 2f;
 				carInfo[ui].curveTimeMax = 2f;
@@ -476,7 +476,7 @@ public class carCtrler04 : MonoBehaviour
 				// offset in _RoadMoveLR, so the car swings into the opposite lane.
 				carInfo[ui].curvePoint = carInfo[ui].centerV + Vector3.back*_RoadEdgeLength;
 				carInfo[ui].curveDeg = 0f;
-				carInfo[ui].curveDegAdd = -1.0471976f;
+				carInfo[ui].curveDegAdd = -Mathf.PI / 3;
 				carInfo[ui].curveLength = 0.5f;
 				carInfo[ui].curveTime = 3f;
 				carInfo[ui].curveTimeMax = 3f;
@@ -502,8 +502,8 @@ public class carCtrler04 : MonoBehaviour
 			 || mpos < 0
 			 || maxRoadInfo <= mpos ){
 				carInfo[ui].curvePoint = carInfo[ui].centerV + Vector3.left*_RoadEdgeLength;
-				carInfo[ui].curveDeg = 4.712389f;
-				carInfo[ui].curveDegAdd = -1.0471976f;
+				carInfo[ui].curveDeg = Mathf.PI * 1.5f;
+				carInfo[ui].curveDegAdd = -Mathf.PI / 3;
 				carInfo[ui].curveLength = 0.5f;
 				carInfo[ui].curveTime = 3f;
 				carInfo[ui].curveTimeMax = 3f;
@@ -526,8 +526,8 @@ public class carCtrler04 : MonoBehaviour
 			 || mpos < 0
 			 || maxRoadInfo <= mpos ){
 				carInfo[ui].curvePoint = carInfo[ui].centerV + Vector3.right*_RoadEdgeLength;
-				carInfo[ui].curveDeg = 1.5707964f;
-				carInfo[ui].curveDegAdd = -1.0471976f;
+				carInfo[ui].curveDeg = Mathf.PI / 2;
+				carInfo[ui].curveDegAdd = -Mathf.PI / 3;
 				carInfo[ui].curveLength = 0.5f;
 				carInfo[ui].curveTime = 3f;
 				carInfo[ui].curveTimeMax = 3f;
@@ -551,7 +551,7 @@ public class carCtrler04 : MonoBehaviour
 			 || maxRoadInfo <= mpos ){
 				carInfo[ui].curvePoint = carInfo[ui].centerV + Vector3.forward*_RoadEdgeLength;
 				carInfo[ui].curveDeg = Mathf.PI;
-				carInfo[ui].curveDegAdd = -1.0471976f;
+				carInfo[ui].curveDegAdd = -Mathf.PI / 3;
 				carInfo[ui].curveLength = 0.5f;
 				carInfo[ui].curveTime = 3f;
 				carInfo[ui].curveTimeMax = 3f;
