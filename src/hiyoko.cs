@@ -183,7 +183,7 @@ public class hiyoko : MonoBehaviour {
 		Destroy (GetComponent<BoxCollider> ());
 		transform.parent = par;
 		transform.localScale = Vector3.one;
-		transform.position = par.position + Quaternion.Euler (0f, par.rotation.eulerAngles.y, 0f) * (mypos1stLocal);;
+		transform.position = par.position + Quaternion.Euler (0f, par.rotation.eulerAngles.y, 0f) * (mypos1stLocal);
 		mypos = transform.localPosition;
 		mypos.y += 1.2f;
 		transform.localPosition = mypos;
@@ -214,7 +214,7 @@ public class hiyoko : MonoBehaviour {
 			// State 11 is the flight out of the cage: it moves slowly along targetVec and arcs up
 			// for 2 seconds.
 			mypos = transform.position + targetVec * 0.4f * Time.deltaTime;
-			mypos.y = 0.16f + Mathf.Sin (0.017453292f * tm * 90f) * 0.2f;
+			mypos.y = 0.16f + Mathf.Sin (Mathf.Deg2Rad * tm * 90f) * 0.2f;
 			transform.position = mypos;
 
 			if(tm >= 2f){
