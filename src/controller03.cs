@@ -5,7 +5,7 @@ using System.Collections;
 public class controller03 : MonoBehaviour
 {
 	//継続時間
-	const float _zanTxtRoll = 50.265484f; //8周期
+	const float _zanTxtRoll = AndroidInfo.PI2 * 8; //8周期
 
 	//GameObjectのTag
 	public const string _ClimbOkTagName = "ClimbOk";

@@ -9,7 +9,7 @@ public class controller04 : MonoBehaviour
 	/// Total sine phase of the chick counter wobble; the tilt amplitude shrinks linearly from 20
 	/// degrees at phase 0 to 0 at this value.
 	/// </summary>
-	private const float		_zanTxtRoll = 50.265484f;
+	private const float		_zanTxtRoll = AndroidInfo.PI2 * 8;
 
 	//	Climb 判定用タグ名
 	public const string _ClimbOkTagName = "ClimbOk";
