@@ -122,13 +122,13 @@ public class objCtrler : MonoBehaviour
 		earth.transform.position = new Vector3(0,-0.2f,0);
 		
 		// 建物、土台
-		float _oP = -(8-1)*10/2;
+		float _oP = -(MakeXY-1)*10/2;
 		GameObject go;
 		Vector3 vec;
 		Quaternion qua;
 		int resID;
-		for( int i=0;i<8;i++ ) {
-			for( int j=0;j<8;j++ ) {
+		for( int i=0;i<MakeXY;i++ ) {
+			for( int j=0;j<MakeXY;j++ ) {
 				if( id[i,j] == -1 ) { continue; }
 				
 				// 土台
@@ -149,9 +149,9 @@ public class objCtrler : MonoBehaviour
 		// 道路
 		int type;
 		// Roads sit midway between blocks: -(6*10)/2 = -30, so they run from -30 to 30.
-		float _oP2 = -(7-1)*10/2;
-		for( int i=0;i<7;i++ ) {
-			for( int j=0;j<7;j++ ) {
+		float _oP2 = -(MakeXY-2)*10/2;
+		for( int i=0;i<MakeXY-1;i++ ) {
+			for( int j=0;j<MakeXY-1;j++ ) {
 				if( roadData[i,j] == -1 ) { continue; }
 				type = UnityEngine.Random.Range(0,4);
 				// A lamp goes on one random corner of the crossing, 1 unit off the centre and
@@ -193,20 +193,20 @@ public class objCtrler : MonoBehaviour
 	/// </summary>
 	private void makeRandomCity( out int[,] r, out int[,] rd, out int[,] o )
 	{
-		r = new int[7,7];
-		rd = new int[7,7];
-		o = new int[8,8];
+		r = new int[MakeXY-1,MakeXY-1];
+		rd = new int[MakeXY-1,MakeXY-1];
+		o = new int[MakeXY,MakeXY];
 		
-		for( int i=0;i<7;i++ ) {
-			for( int j=0;j<7;j++ ) {
+		for( int i=0;i<MakeXY-1;i++ ) {
+			for( int j=0;j<MakeXY-1;j++ ) {
 				r[i,j] = UnityEngine.Random.Range(0,4);
 				rd[i,j] = UnityEngine.Random.Range(0,3);
 			}
 		}
 		
 		int a,b;
-		for( int i=0;i<8;i++ ) {
-			for( int j=0;j<8;j++ ) {
+		for( int i=0;i<MakeXY;i++ ) {
+			for( int j=0;j<MakeXY;j++ ) {
 				if( UnityEngine.Random.value <= 0.1f ) {
 					o[i,j] = -1;
 				}
