@@ -209,21 +209,20 @@ public class panel : MonoBehaviour
 		{
 			// Cells are 160 units wide and the added 80 is half a cell, so x=2 gives start+400,
 			// the centre of the third cell.
-			sbX = ctrl._panelSetStR.x + 160f*x + 80f;
-			sbY = ctrl._panelSetStR.y + 160f*y + 80f;
+			sbX = ctrl._panelSetStR.x + controller02._panelSetSize*x + controller02._panelSetSize/2;
+			sbY = ctrl._panelSetStR.y + controller02._panelSetSize*y + controller02._panelSetSize/2;
 			rectTTouch.sizeDelta = new Vector2( 128, 128 );
 		}
 		else
 		{
-			sbX = ctrl._panelSetSt.x + 160f*x + 80f;
-			sbY = ctrl._panelSetSt.y + 160f*y + 80f;
+			sbX = ctrl._panelSetSt.x + controller02._panelSetSize*x + controller02._panelSetSize/2;
+			sbY = ctrl._panelSetSt.y + controller02._panelSetSize*y + controller02._panelSetSize/2;
 			rectTIcon.transform.localScale = new Vector3( 0.8f, 0.8f, 1f );
 			rectTTouch.sizeDelta = new Vector2( 128, 128 );
 		}
 
-		// The 106 offset turns the cell centre into this rect's anchored position; it has to match
-		// the 212 used as the panel width in Update.
-		setTargetPos( new Vector2( sbX-106, sbY-106 ) );
+		// Half the panel width turns the cell centre into this rect's anchored position.
+		setTargetPos( new Vector2( sbX-controller02._panelWH/2, sbY-controller02._panelWH/2 ) );
 
 			// 触れているあいだは下地を非表示 (パネルが切り替わった結果) なのに触れ続けてしまう状況への対処
 		imgBase.enabled = false;
@@ -257,12 +256,12 @@ public class panel : MonoBehaviour
 	{
 		if ( isDustShoot )
 		{
-			rectT.anchoredPosition += dustV*212f * Time.deltaTime;
+			rectT.anchoredPosition += dustV*controller02._panelWH * Time.deltaTime;
 
 			// Removal tests only x, so dustV needs a nonzero x; a purely vertical push never
 			// leaves by this test and the panel is never destroyed.
 			if (( dustV.x >= 0 && rectT.anchoredPosition.x >= scrInfo.cnvW )
-				|| ( dustV.x < 0 && rectT.anchoredPosition.x <= -212 ))
+				|| ( dustV.x < 0 && rectT.anchoredPosition.x <= -controller02._panelWH ))
 			{
 				Destroy(this.gameObject);	// 画面脇へ排出され終わったので自分を削除する
 			}
