@@ -638,7 +638,7 @@ public class AdAndroid : MonoBehaviour
 				// is a 1-in-3 chance.
 				if( cnt <= 7 ){
 					PlayerPrefs.SetInt("CyberaAdEndCounter", cnt);
-				}else if( (int)UnityEngine.Random.Range(0, 3) == 0 ){
+				}else if( UnityEngine.Random.Range(0, 3) == 0 ){
 					Admob_ins.Show ();
 					// The scene change is left to HandleAdClosed, so it runs only after the ad is
 					// closed.

@@ -156,7 +156,7 @@ public class controller : MonoBehaviour {
 
 		// touchX is the viewport x (0 to 1) where the drag began; steering is later measured
 		// against it.
-		mdV2 = (Vector2) cam.ScreenToViewportPoint(Input.mousePosition);
+		mdV2 = cam.ScreenToViewportPoint(Input.mousePosition);
 		touchX = mdV2.x;
 		mdV2.x *= scrInfo.cnvW;
 		mdV2.y *= scrInfo.cnvH;

@@ -64,7 +64,7 @@ public class controller00 : MonoBehaviour {
 			// The Lerp t starts above 1 and counts down, so each button holds at btnPosDst until t
 			// reaches 1 and then slides to its placed position. Button i starts moving after
 			// 0.5+0.5i seconds.
-			btnTimes[i] = 1.5f+(float)i * 0.5f;
+			btnTimes[i] = 1.5f+i * 0.5f;
 			btnPosSrc[i] = rectTBtns[i].anchoredPosition;
 			// Each button starts at y -377 and keeps its own x.
 			btnPosDst[i] = new Vector2(rectTBtns[i].anchoredPosition.x,-377f);

@@ -679,7 +679,7 @@ public class controller02 : MonoBehaviour
         {
             csMainSound.PlaySoundSE(7);
         }
-        dragV2 = (Vector2)(cam.ScreenToViewportPoint(Input.mousePosition) - touchPos);
+        dragV2 = cam.ScreenToViewportPoint(Input.mousePosition) - touchPos;
         dragV2.x *= scrInfo.cnvW;
         dragV2.y *= scrInfo.cnvH;
         touchPanel.rectT.anchoredPosition += dragV2;

@@ -150,7 +150,7 @@ public class controller03 : MonoBehaviour
 
 		//タッチ情報作成
 		this.isTouch = false;
-		this.GUI_Handle.anchoredPosition = new Vector2((float)this.scrInfo.cnvW / 2f, this.scrInfo.AdSize2 + 200f);
+		this.GUI_Handle.anchoredPosition = new Vector2(this.scrInfo.cnvW / 2f, this.scrInfo.AdSize2 + 200f);
 		this.GUI_Handle.gameObject.SetActive(false);
 
 		this.isStop = false;
@@ -192,8 +192,8 @@ public class controller03 : MonoBehaviour
 
 		this.mdV2 = this.cam.ScreenToViewportPoint(Input.mousePosition);
 		this.touchX = this.mdV2.x;
-		this.mdV2.x *= (float)this.scrInfo.cnvW;
-		this.mdV2.y *= (float)this.scrInfo.cnvH;
+		this.mdV2.x *= this.scrInfo.cnvW;
+		this.mdV2.y *= this.scrInfo.cnvH;
 		switch (this.isHandleShowType)
 		{
 		case 0:

@@ -189,7 +189,7 @@ public class controller04 : MonoBehaviour
 
 		csMainSound.PlaySoundSE(17);
 
-		mdV2	= (cam.ScreenToViewportPoint(Input.mousePosition));
+		mdV2	= cam.ScreenToViewportPoint(Input.mousePosition);
 
 		// The raw viewport x in 0..1 is kept as the steering origin; later drags are measured
 		// relative to it.

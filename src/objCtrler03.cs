@@ -49,7 +49,7 @@ public class objCtrler03 : MonoBehaviour
 		objCheck = new List<int>();
 
 		int[,] objPos;
-		if(con.TYPE==(0)){
+		if(con.TYPE==0){
 			makeRandomCity(out roadData,out roadDataDeg,out objPos);
 		}else{
 			AndroidInfo.makeArgsData(out roadData,out roadDataDeg,out objPos, con.RDATA,con.ODATA);
@@ -78,18 +78,18 @@ public class objCtrler03 : MonoBehaviour
 					
 					//base作成
 					q = Quaternion.Euler(0f, 90f * UnityEngine.Random.Range(0,4), 0f);
-					v = new Vector3((-w + 10 * (i)),-0.1f, (-w + 10 * (j)));
+					v = new Vector3((-w + 10 * i),-0.1f, (-w + 10 * j));
 					go = (GameObject)Instantiate(bases[UnityEngine.Random.Range(0,bases.Length)], v, q);
 					go.transform.parent = parentGo.transform;
 					//ビル作成 .
 					mkNo = getModel(objPos[i,j]);
 					q = Quaternion.Euler(0f, 90f * UnityEngine.Random.Range(0,4), 0f);
-					v = new Vector3((-w + 10 * (i)),0f, (-w + 10 * (j)));
+					v = new Vector3((-w + 10 * i),0f, (-w + 10 * j));
 					go = (GameObject)Instantiate(objs[mkNo], v, q);
 					go.transform.parent = parentGo.transform;
 					// Only buildings are recorded here, so only they count toward the number left;
 					// bases, lamps and roads do not.
-					objCheck.Add((int)go.GetInstanceID());
+					objCheck.Add(go.GetInstanceID());
 				}
 			}
 
@@ -101,21 +101,21 @@ public class objCtrler03 : MonoBehaviour
 					}
 					// Puts the lamp at one of the four corners, 1 unit off the road centre, and
 					// turns it 45 degrees to face that corner.
-					switch((int)UnityEngine.Random.Range(0,4)){
+					switch(UnityEngine.Random.Range(0,4)){
 						case 0:
-						v = new Vector3((-h + 10 * (i) )+1, 0f, (-h + 10 *(j) )+1);
+						v = new Vector3((-h + 10 * i )+1, 0f, (-h + 10 * j )+1);
 						q = Quaternion.Euler(0f, 225f, 0f);
 						break;
 						case 1:
-						v = new Vector3((-h + 10 * (i) )-1, 0f, (-h + 10 *(j) )+1);
+						v = new Vector3((-h + 10 * i )-1, 0f, (-h + 10 * j )+1);
 						q = Quaternion.Euler(0f, 135f, 0f);
 						break;
 						case 2:
-						v = new Vector3((-h + 10 * (i) )+1, 0f, (-h + 10 *(j) )-1);
+						v = new Vector3((-h + 10 * i )+1, 0f, (-h + 10 * j )-1);
 						q = Quaternion.Euler(0f, 315f, 0f);
 						break;
 						default:
-						v = new Vector3((-h + 10 * (i) )-1, 0f, (-h + 10 *(j) )-1);
+						v = new Vector3((-h + 10 * i )-1, 0f, (-h + 10 * j )-1);
 						q = Quaternion.Euler(0f, 45f, 0f);
 						break;
 					}
@@ -124,7 +124,7 @@ public class objCtrler03 : MonoBehaviour
 					go.transform.parent = parentGo.transform;
 
 					q = Quaternion.Euler(0f, 90f * roadDataDeg[i,j], 0f);
-					v = new Vector3((-h + 10 * (i)), 0.02f, (-h + 10 * (j)));
+					v = new Vector3((-h + 10 * i), 0.02f, (-h + 10 * j));
 					// roadData must be a valid index into roads, and roadDataDeg gives the turn in
 					// 90-degree steps.
 					go = (GameObject)Instantiate(roads[roadData[i,j]], v, q);
@@ -160,7 +160,7 @@ public class objCtrler03 : MonoBehaviour
 		int objMax;
 		for(int i = 0;i<MakeXY;i++){
 			for(int j = 0;j<MakeXY;j++){
-				if(UnityEngine.Random.value<=((0.1f))){
+				if(UnityEngine.Random.value<=0.1f){
 					//空地
 					o[i,j]=-1;
 					continue;
@@ -267,7 +267,7 @@ public class objCtrler03 : MonoBehaviour
 		// These child colliders stand for their parent, so the parent is taken as the hit object.
 		if(g.name=="collider" || g.name=="elevator"){
 			hoTf = g.transform.parent;
-			if(hoTf!=(null)){
+			if(hoTf!=null){
 				g = hoTf.gameObject;
 			}
 		}
@@ -284,7 +284,7 @@ public class objCtrler03 : MonoBehaviour
 			// Each named child that exists gets its own shatter mesh; missing ones are skipped.
 			for(int i = 0;i<multiMeshRenderers.Length;i++){
 				hoTf = g.transform.FindChild(multiMeshRenderers[i]);
-				if(hoTf==(null)){
+				if(hoTf==null){
 					continue;
 				}
 				hoGc = hoTf.gameObject;
@@ -300,7 +300,7 @@ public class objCtrler03 : MonoBehaviour
 			Instantiate(particle_destroObj, g.transform.position, Quaternion.Euler(-90f,0f,0f));
 
 			// Count before Destroy; the instance ID is read while the object still exists.
-			setObjKaitaiChecke((int)g.GetInstanceID());
+			setObjKaitaiChecke(g.GetInstanceID());
 			Destroy(g);
 		}else{
 			
@@ -309,7 +309,7 @@ public class objCtrler03 : MonoBehaviour
 			csObjKaitai = hoG.GetComponent<objKaitai>();
 			csObjKaitai.Init(g);
 			Instantiate(particle_destroObj, g.transform.position, Quaternion.Euler(-90f,0f,0f));
-			setObjKaitaiChecke((int)g.GetInstanceID());
+			setObjKaitaiChecke(g.GetInstanceID());
 			Destroy(g);
 		}
 		
@@ -359,7 +359,7 @@ public class objCtrler03 : MonoBehaviour
 		
 		public hitUpdown(GameObject _g){
 			g = _g;
-			gid = (int)g.GetInstanceID();
+			gid = g.GetInstanceID();
 			upDownVecY = new Vector3(1f,1f,1f);
 			// Five full sine cycles, each taking 2*PI/(endOfDeg/3) seconds, so the bounce lasts 3
 			// seconds.
@@ -375,7 +375,7 @@ public class objCtrler03 : MonoBehaviour
 
 		public hitShake(GameObject _g){
 			g = _g;
-			gid = (int)g.GetInstanceID();
+			gid = g.GetInstanceID();
 			//shake
 			shakeDeg = 0f;endOfDeg = Mathf.PI * 2 * 5;
 			shakeDegAdd = endOfDeg/3;
@@ -391,7 +391,7 @@ public class objCtrler03 : MonoBehaviour
 		public Vector3 clpScale;
 		public hitCollapse(GameObject _g){
 			g = _g;
-			gid = (int)g.GetInstanceID();
+			gid = g.GetInstanceID();
 			
 			clpVec = new Vector3(0f,0f,0f);
 			clpPos = g.transform.position;
@@ -405,7 +405,7 @@ public class objCtrler03 : MonoBehaviour
 		//車ヒットの物
 		for(ui= hitLst.Count-1;ui>=0 ;ui--){
 			// Destroyed entries are skipped, not removed.
-			if(hitLst[ui].g==(null)){
+			if(hitLst[ui].g==null){
 				continue;
 			}
 			hitLst[ui].updownDeg += hitLst[ui].updownDegAdd*Time.deltaTime;
