@@ -70,7 +70,7 @@ public class controller03 : MonoBehaviour
 	private float camHitDeg;
 	private Vector3 tarCamPosHit;
 
-	//#282/テキスト
+	//テキスト
 	private bool isTitleImg;
 	private bool isZanTextMove;
 	private float zanTextDeg;
@@ -338,7 +338,7 @@ public class controller03 : MonoBehaviour
             }
         }
 
-		//#282/テキストgrow移動
+		//テキストgrow移動
 		if(this.isZanTextMove)
 		{
 			this.zanTextDeg += 33.510323f * Time.deltaTime;
