@@ -1,8 +1,4 @@
-#region
-
 using System;
-
-#endregion
 
 namespace GoogleMobileAds.Api
 {
