@@ -23,8 +23,6 @@ public class fps : MonoBehaviour {
 			// Subtracting 1 keeps the leftover time, so the next window starts on time.
 			tm--;
 			gtxt.text = cnt.ToString ();
-		
-			gtxt.text += string.Empty;
 			cnt = 0;
 		}
 	}
