@@ -44,7 +44,7 @@ public class objCtrler04 : MonoBehaviour {
 
 		statusTower = 0;
 		int n;
-		GameObject roadPrefab;
+		GameObject go;
 		Vector3 uVec;
 		Quaternion uQue;
 
@@ -69,11 +69,11 @@ public class objCtrler04 : MonoBehaviour {
 				if(types[i,j] == -1)continue;
 				uQue = Quaternion.Euler(0,90f * Random.Range(0,4),0);
 				uVec = new Vector3(-rd + (i * 10),-0.1f , -rd + (j * 10));
-				roadPrefab = Instantiate (bases [Random.Range(0,bases.Length)], uVec, uQue) as GameObject;	roadPrefab.transform.parent = parentGo.transform;
+				go = Instantiate (bases [Random.Range(0,bases.Length)], uVec, uQue) as GameObject;	go.transform.parent = parentGo.transform;
 				n = getModel(types[i,j]);
 				uQue = Quaternion.Euler(0,90f * Random.Range(0,4),0);
 				uVec = new Vector3(-rd + (i * 10),0f , -rd + (j * 10));
-				roadPrefab = Instantiate (objs [n], uVec, uQue) as GameObject;	roadPrefab.transform.parent = parentGo.transform;
+				go = Instantiate (objs [n], uVec, uQue) as GameObject;	go.transform.parent = parentGo.transform;
 			}
 		}
 
@@ -101,12 +101,12 @@ public class objCtrler04 : MonoBehaviour {
 						uQue = Quaternion.Euler (0f, 45f, 0f);
 						break;
 					}
-					roadPrefab = Instantiate (gaitou [Random.Range (0, gaitou.Length)], uVec, uQue) as GameObject;
-					roadPrefab.transform.parent = parentGo.transform;
+					go = Instantiate (gaitou [Random.Range (0, gaitou.Length)], uVec, uQue) as GameObject;
+					go.transform.parent = parentGo.transform;
 					uQue = Quaternion.Euler (0f, 90f * roadDataDeg [i, j], 0f);
 					uVec = new Vector3 (-rdr + (i * 10), 0.02f, -rdr + (j * 10));
-					roadPrefab = Instantiate (roads [roadData [i, j]], uVec, uQue) as GameObject;
-					roadPrefab.transform.parent = parentGo.transform;
+					go = Instantiate (roads [roadData [i, j]], uVec, uQue) as GameObject;
+					go.transform.parent = parentGo.transform;
 				}
 			}
 		}
