@@ -1,4 +1,4 @@
-// carCtrler の定数 (carCtrler03/04 は同じ値を数字のまま使う)
+// carCtrler, carCtrler03, carCtrler04 の定数
 
 //方角 (テンキーの数字)
 public enum direction

@@ -91,15 +91,15 @@ public class carCtrler03 : MonoBehaviour
 			roadInfo[ n ].centerV	= new Vector3( -wide + (i*10), 0, -wide + (j*10) );	// 道路の中心地点座標
 			// Directions use keypad digits: 8 north (+z), 2 south, 4 west, 6 east. A side counts
 			// as joined only when the neighbour also has a road on the facing side.
-			roadInfo[ n ].connectN	= chkRoad( i, j, 8 ) ? ( chkRoad( i, j+1, 2 ) ? 1:0 ):-1;
-			roadInfo[ n ].connectE	= chkRoad( i, j, 6 ) ? ( chkRoad( i+1, j, 4 ) ? 1:0 ):-1;
-			roadInfo[ n ].connectW	= chkRoad( i, j, 4 ) ? ( chkRoad( i-1, j, 6 ) ? 1:0 ):-1;
-			roadInfo[ n ].connectS	= chkRoad( i, j, 2 ) ? ( chkRoad( i, j-1, 8 ) ? 1:0 ):-1;
+			roadInfo[ n ].connectN	= chkRoad( i, j, (int)direction.N ) ? ( chkRoad( i, j+1, (int)direction.S ) ? 1:0 ):-1;
+			roadInfo[ n ].connectE	= chkRoad( i, j, (int)direction.E ) ? ( chkRoad( i+1, j, (int)direction.W ) ? 1:0 ):-1;
+			roadInfo[ n ].connectW	= chkRoad( i, j, (int)direction.W ) ? ( chkRoad( i-1, j, (int)direction.E ) ? 1:0 ):-1;
+			roadInfo[ n ].connectS	= chkRoad( i, j, (int)direction.S ) ? ( chkRoad( i, j-1, (int)direction.N ) ? 1:0 ):-1;
 			roadInfo[ n ].edge		= new List<int>();
-			if ( roadInfo[ n ].connectN != -1 ) { roadInfo[ n ].edge.Add( 8 ); }
-			if ( roadInfo[ n ].connectE != -1 ) { roadInfo[ n ].edge.Add( 6 ); }
-			if ( roadInfo[ n ].connectW != -1 ) { roadInfo[ n ].edge.Add( 4 ); }
-			if ( roadInfo[ n ].connectS != -1 ) { roadInfo[ n ].edge.Add( 2 ); }
+			if ( roadInfo[ n ].connectN != -1 ) { roadInfo[ n ].edge.Add( (int)direction.N ); }
+			if ( roadInfo[ n ].connectE != -1 ) { roadInfo[ n ].edge.Add( (int)direction.E ); }
+			if ( roadInfo[ n ].connectW != -1 ) { roadInfo[ n ].edge.Add( (int)direction.W ); }
+			if ( roadInfo[ n ].connectS != -1 ) { roadInfo[ n ].edge.Add( (int)direction.S ); }
 					// -1 , その方向に道はない
 					//  0 , その方向に道はあるが隣とつながっていない
 					//  1 , 隣の道とつながっている
@@ -122,7 +122,7 @@ public class carCtrler03 : MonoBehaviour
 			// The car starts 4.5 in from the chosen edge, facing the centre.
 			newPos			= roadInfo[ n ].centerV + dir*_RoadBasePos;
 			newCar			= new cCarInfo();
-			newCar.status 			= 0;
+			newCar.status 			= (int)CAR_DRIVE.straight;
 			newCar.nowRoadInfoPos	= n;
 			newCar.centerV			= roadInfo[ n ].centerV;
 			newCar.srcConnect		= randomRoadNo;
@@ -138,9 +138,9 @@ public class carCtrler03 : MonoBehaviour
 	//ある地点から見て上下左右を向く
 	Quaternion getRoadQue( int news )
 	{
-		if ( news == 4 )		{ return Quaternion.Euler( 0f, 90f, 0f ); }
-		else if ( news == 6 )	{ return Quaternion.Euler( 0f, 270f, 0f ); }
-		else if ( news == 8 )	{ return Quaternion.Euler( 0f, 180f, 0f ); }
+		if ( news == (int)direction.W )		{ return Quaternion.Euler( 0f, 90f, 0f ); }
+		else if ( news == (int)direction.E )	{ return Quaternion.Euler( 0f, 270f, 0f ); }
+		else if ( news == (int)direction.N )	{ return Quaternion.Euler( 0f, 180f, 0f ); }
 		else					{ return Quaternion.identity; }
 	}
 
@@ -154,40 +154,40 @@ public class carCtrler03 : MonoBehaviour
 		if ( objCon.roadData[ i, j ] == -1 ) { return false; }
 		switch ( objCon.roadData[ i, j ] )
 		{
-			case 0:	// まっすぐな道
+			case (int)ROAD.straight:	// まっすぐな道
 				switch ( objCon.roadDataDeg[ i, j ] )
 				{
 					// A straight piece runs east-west at rotation 0 and 2, and north-south at
 					// rotation 1 and 3.
-					case 0: return ( (direction == 4) || (direction == 6) ) ? true : false;
-					case 1: return ( (direction == 2) || (direction == 8) ) ? true : false;
-					case 2: return ( (direction == 4) || (direction == 6) ) ? true : false;
-					case 3: return ( (direction == 2) || (direction == 8) ) ? true : false;
+					case 0: return ( (direction == (int)global::direction.W) || (direction == (int)global::direction.E) ) ? true : false;
+					case 1: return ( (direction == (int)global::direction.S) || (direction == (int)global::direction.N) ) ? true : false;
+					case 2: return ( (direction == (int)global::direction.W) || (direction == (int)global::direction.E) ) ? true : false;
+					case 3: return ( (direction == (int)global::direction.S) || (direction == (int)global::direction.N) ) ? true : false;
 					default: break;	//ありえない
 				}
 				break;
-			case 1:	// 地点を中心に丸みを帯びた道はそれぞれ2方向分マッチすればいい！！
+			case (int)ROAD.curve:	// 地点を中心に丸みを帯びた道はそれぞれ2方向分マッチすればいい！！
 				switch ( objCon.roadDataDeg[ i, j ] )
 				{
-					case 0: return ( (direction == 6) || (direction == 8) ) ? true : false;
-					case 1: return ( (direction == 2) || (direction == 6) ) ? true : false;
-					case 2: return ( (direction == 2) || (direction == 4) ) ? true : false;
-					case 3: return ( (direction == 4) || (direction == 8) ) ? true : false;
+					case 0: return ( (direction == (int)global::direction.E) || (direction == (int)global::direction.N) ) ? true : false;
+					case 1: return ( (direction == (int)global::direction.S) || (direction == (int)global::direction.E) ) ? true : false;
+					case 2: return ( (direction == (int)global::direction.S) || (direction == (int)global::direction.W) ) ? true : false;
+					case 3: return ( (direction == (int)global::direction.W) || (direction == (int)global::direction.N) ) ? true : false;
 					default: break;	//ありえない
 				}
 				break;
-			case 2:	// T字路
+			case (int)ROAD.T:	// T字路
 				switch ( objCon.roadDataDeg[ i, j ] )
 				{
 					// A T-junction is open on every side except the one listed for its rotation.
-					case 0: return ( direction != 4 ) ? true : false;
-					case 1: return ( direction != 8 ) ? true : false;
-					case 2: return ( direction != 6 ) ? true : false;
-					case 3: return ( direction != 2 ) ? true : false;
+					case 0: return ( direction != (int)global::direction.W ) ? true : false;
+					case 1: return ( direction != (int)global::direction.N ) ? true : false;
+					case 2: return ( direction != (int)global::direction.E ) ? true : false;
+					case 3: return ( direction != (int)global::direction.S ) ? true : false;
 					default: break; //ありえない
 				}
 				break;
-			case 3:	// 十字路
+			case (int)ROAD.cross:	// 十字路
 				return true;
 			default:
 				//ありえない
@@ -230,13 +230,13 @@ public class carCtrler03 : MonoBehaviour
 			}
 			switch ( carInfo[ ui ].status )
 			{
-				case 0:	// 車の位置が中心の座標にぴったりついてから次の方向決める
+				case (int)CAR_DRIVE.straight:	// 車の位置が中心の座標にぴったりついてから次の方向決める
 					carInfo[ ui ].car.transform.position = Vector3.MoveTowards( carInfo[ ui ].car.transform.position, carInfo[ ui ].targetPos, 1f*Time.deltaTime );
 					//動き終わったので動きを変える
 					if ( Vector3.Distance( carInfo[ ui ].car.transform.position, carInfo[ ui ].targetPos ) < 0.001f ) { makeMovingMethod(); }
 					break;
 
-				case 1:	// カーブしながらで中心に向かう
+				case (int)CAR_DRIVE.right:	// カーブしながらで中心に向かう
 					// Angles are in radians; curveDegAdd * curveTimeMax is the total arc swept,
 					// for example pi/2 * 1s for a tight turn or -pi/4 * 2s for a wide one.
 					carInfo[ ui ].curveDeg += carInfo[ ui ].curveDegAdd*Time.deltaTime;
@@ -250,26 +250,26 @@ public class carCtrler03 : MonoBehaviour
 					carInfo[ ui ].curveTime -= Time.deltaTime;
 					if ( carInfo[ ui ].curveTime <= 0f )
 					{
-						carInfo[ ui ].status = 2;
+						carInfo[ ui ].status = (int)CAR_DRIVE.rightend;
 					}
 					break;
 
-				case 2:	// カーブしながら中心に到着してから次の方向決める
+				case (int)CAR_DRIVE.rightend:	// カーブしながら中心に到着してから次の方向決める
 					carInfo[ ui ].car.transform.position = Vector3.MoveTowards( carInfo[ ui ].car.transform.position, carInfo[ ui ].targetPos, 1f*Time.deltaTime );
 					//動き終わったので動きを変える
 					if ( Vector3.Distance( carInfo[ ui ].car.transform.position, carInfo[ ui ].targetPos ) < 0.001f ) { makeMovingMethodEnd(); }
 					break;
 
-				case 3:	// 別の道へ移動中
+				case (int)CAR_DRIVE.next:	// 別の道へ移動中
 					carInfo[ ui ].car.transform.position = Vector3.MoveTowards( carInfo[ ui ].car.transform.position, carInfo[ ui ].targetPos, 1f*Time.deltaTime );
 					//動き終わったので動きを変える
 					if ( Vector3.Distance( carInfo[ ui ].car.transform.position, carInfo[ ui ].targetPos ) < 0.001f )
 					{
-						carInfo[ ui ].status = 0;
+						carInfo[ ui ].status = (int)CAR_DRIVE.straight;
 					}
 					break;
 
-				case 4:	// カーブしながらその場でUターン
+				case (int)CAR_DRIVE.uturn:	// カーブしながらその場でUターン
 					carInfo[ ui ].curveDeg += carInfo[ ui ].curveDegAdd*Time.deltaTime;
 					uV = carInfo[ ui ].curvePoint;
 					uV.x += Mathf.Cos( carInfo[ ui ].curveDeg )*carInfo[ ui ].curveLength;
@@ -287,7 +287,7 @@ public class carCtrler03 : MonoBehaviour
 						carInfo[ ui ].dstConnect = getRandomNum( carInfo[ ui ].srcConnect, roadInfo[ carInfo[ ui ].nowRoadInfoPos ].edge );
 						carInfo[ ui ].targetPos = carInfo[ ui ].centerV + getRoadQue( carInfo[ ui ].srcConnect ) * _RoadCenterPos;
 						carInfo[ ui ].car.transform.rotation = getRoadQue( carInfo[ ui ].srcConnect );
-						carInfo[ ui ].status = 0;
+						carInfo[ ui ].status = (int)CAR_DRIVE.straight;
 					}
 					break;
 			}
@@ -300,14 +300,14 @@ public class carCtrler03 : MonoBehaviour
 		// elsewhere needs ui set first.
 		switch ( carInfo[ ui ].srcConnect )
 		{
-			case 2:
+			case (int)direction.S:
 				switch ( carInfo[ ui ].dstConnect )//2が下、8が上、4が左、6が右
 				{
-					case 8:
+					case (int)direction.N:
 						carInfo[ ui ].targetPos = carInfo[ ui ].centerV + Quaternion.Euler( 0f, 0f, 0f ) * _RoadTrgtPos;
-						carInfo[ ui ].status = 2;
+						carInfo[ ui ].status = (int)CAR_DRIVE.rightend;
 						break;
-					case 4:
+					case (int)direction.W:
 						carInfo[ ui ].srcQue = carInfo[ ui ].car.transform.rotation;
 						carInfo[ ui ].dstQue = Quaternion.Euler( 0f, 270f, 0f );
 						// Turns with the road on the left use radius 0.5 at a near corner; turns
@@ -320,9 +320,9 @@ public class carCtrler03 : MonoBehaviour
 						carInfo[ ui ].curveTime = 1f;
 						carInfo[ ui ].curveTimeMax = 1f;
 						carInfo[ ui ].targetPos = carInfo[ ui ].centerV + Quaternion.Euler( 0f, 270f, 0f ) * _RoadTrgtPos;
-						carInfo[ ui ].status = 1;
+						carInfo[ ui ].status = (int)CAR_DRIVE.right;
 						break;
-					case 6:
+					case (int)direction.E:
 						carInfo[ ui ].srcQue = carInfo[ ui ].car.transform.rotation;
 						carInfo[ ui ].dstQue = Quaternion.Euler( 0f, 90f, 0f );
 						carInfo[ ui ].curvePoint = carInfo[ ui ].centerV + Vector3.back*_RoadCenterLength + Vector3.right*_RoadCenterLength;
@@ -332,19 +332,19 @@ public class carCtrler03 : MonoBehaviour
 						carInfo[ ui ].curveTime = 2f;
 						carInfo[ ui ].curveTimeMax = 2f;
 						carInfo[ ui ].targetPos = carInfo[ ui ].centerV + Quaternion.Euler( 0f, 90f, 0f ) * _RoadTrgtPos;
-						carInfo[ ui ].status = 1;
+						carInfo[ ui ].status = (int)CAR_DRIVE.right;
 						break;
 				}
 				break;
 			//
-			case 4:
+			case (int)direction.W:
 				switch ( carInfo[ ui ].dstConnect )
 				{
-					case 6:
+					case (int)direction.E:
 						carInfo[ ui ].targetPos = carInfo[ ui ].centerV + Quaternion.Euler( 0f, 90f, 0f ) * _RoadTrgtPos;
-						carInfo[ ui ].status = 2;
+						carInfo[ ui ].status = (int)CAR_DRIVE.rightend;
 						break;
-					case 8:
+					case (int)direction.N:
 						carInfo[ ui ].srcQue = carInfo[ ui ].car.transform.rotation;
 						carInfo[ ui ].dstQue = Quaternion.Euler( 0f, 0f, 0f );
 						carInfo[ ui ].curvePoint = carInfo[ ui ].centerV + Vector3.forward*_RoadCenterLength + Vector3.left*_RoadCenterLength;
@@ -354,10 +354,10 @@ public class carCtrler03 : MonoBehaviour
 						carInfo[ ui ].curveTime = 1f;
 						carInfo[ ui ].curveTimeMax = 1f;
 						carInfo[ ui ].targetPos = carInfo[ ui ].centerV + Quaternion.Euler( 0f, 0f, 0f ) * _RoadTrgtPos;
-						carInfo[ ui ].status = 1;
+						carInfo[ ui ].status = (int)CAR_DRIVE.right;
 						break;
 
-					case 2:
+					case (int)direction.S:
 						carInfo[ ui ].srcQue = carInfo[ ui ].car.transform.rotation;
 						carInfo[ ui ].dstQue = Quaternion.Euler( 0f, 180f, 0f );
 						carInfo[ ui ].curvePoint = carInfo[ ui ].centerV + Vector3.back* _RoadCenterLength + Vector3.left*_RoadCenterLength;
@@ -367,19 +367,19 @@ public class carCtrler03 : MonoBehaviour
 						carInfo[ ui ].curveTime = 2f;
 						carInfo[ ui ].curveTimeMax = 2f;
 						carInfo[ ui ].targetPos = carInfo[ ui ].centerV + Quaternion.Euler( 0f, 180f, 0f ) * _RoadTrgtPos;
-						carInfo[ ui ].status = 1;
+						carInfo[ ui ].status = (int)CAR_DRIVE.right;
 						break;
 				}
 				break;
 			//
-			case 6:
+			case (int)direction.E:
 				switch ( carInfo[ ui ].dstConnect )
 				{
-					case 4:
+					case (int)direction.W:
 						carInfo[ ui ].targetPos = carInfo[ ui ].centerV + Quaternion.Euler( 0f, 270f, 0f ) * _RoadTrgtPos;
-						carInfo[ ui ].status = 2;
+						carInfo[ ui ].status = (int)CAR_DRIVE.rightend;
 						break;
-					case 2:
+					case (int)direction.S:
 						carInfo[ ui ].srcQue = carInfo[ ui ].car.transform.rotation;
 						carInfo[ ui ].dstQue = Quaternion.Euler( 0f, 180f, 0f );
 						carInfo[ ui ].curvePoint = carInfo[ ui ].centerV + Vector3.back*_RoadCenterLength + Vector3.right*_RoadCenterLength;
@@ -389,9 +389,9 @@ public class carCtrler03 : MonoBehaviour
 						carInfo[ ui ].curveTime = 1f;
 						carInfo[ ui ].curveTimeMax = 1f;
 						carInfo[ ui ].targetPos = carInfo[ ui ].centerV + Quaternion.Euler( 0f, 180f, 0f ) * _RoadTrgtPos;
-						carInfo[ ui ].status = 1;
+						carInfo[ ui ].status = (int)CAR_DRIVE.right;
 						break;
-					case 8:
+					case (int)direction.N:
 						carInfo[ ui ].srcQue = carInfo[ ui ].car.transform.rotation;
 						carInfo[ ui ].dstQue = Quaternion.Euler( 0f, 0f, 0f );
 						carInfo[ ui ].curvePoint = carInfo[ ui ].centerV + Vector3.forward* _RoadCenterLength + Vector3.right* _RoadCenterLength;
@@ -401,19 +401,19 @@ public class carCtrler03 : MonoBehaviour
 						carInfo[ ui ].curveTime = 2f;
 						carInfo[ ui ].curveTimeMax = 2f;
 						carInfo[ ui ].targetPos = carInfo[ ui ].centerV + Quaternion.Euler( 0f, 0f, 0f ) * _RoadTrgtPos;
-						carInfo[ ui ].status = 1;
+						carInfo[ ui ].status = (int)CAR_DRIVE.right;
 						break;
 				}
 				break;
 			//
-			case 8:
+			case (int)direction.N:
 				switch ( carInfo[ ui ].dstConnect )
 				{
-					case 2:
+					case (int)direction.S:
 						carInfo[ ui ].targetPos = carInfo[ ui ].centerV + Quaternion.Euler( 0f, 180f, 0f ) * _RoadTrgtPos;
-						carInfo[ ui ].status = 2;
+						carInfo[ ui ].status = (int)CAR_DRIVE.rightend;
 						break;
-					case 6:
+					case (int)direction.E:
 						carInfo[ ui ].srcQue = carInfo[ ui ].car.transform.rotation;
 						carInfo[ ui ].dstQue = Quaternion.Euler( 0f, 90f, 0f );
 						carInfo[ ui ].curvePoint = carInfo[ ui ].centerV + Vector3.forward* _RoadCenterLength + Vector3.right* _RoadCenterLength;
@@ -423,9 +423,9 @@ public class carCtrler03 : MonoBehaviour
 						carInfo[ ui ].curveTime = 1f;
 						carInfo[ ui ].curveTimeMax = 1f;
 						carInfo[ ui ].targetPos = carInfo[ ui ].centerV + Quaternion.Euler( 0f, 90f, 0f ) * _RoadTrgtPos;
-						carInfo[ ui ].status = 1;
+						carInfo[ ui ].status = (int)CAR_DRIVE.right;
 						break;
-					case 4:
+					case (int)direction.W:
 						carInfo[ ui ].srcQue = carInfo[ ui ].car.transform.rotation;
 						carInfo[ ui ].dstQue = Quaternion.Euler( 0f, 270f, 0f );
 						carInfo[ ui ].curvePoint = carInfo[ ui ].centerV + Vector3.forward* _RoadCenterLength + Vector3.left* _RoadCenterLength;
@@ -435,7 +435,7 @@ public class carCtrler03 : MonoBehaviour
 						carInfo[ ui ].curveTime = 2f;
 						carInfo[ ui ].curveTimeMax = 2f;
 						carInfo[ ui ].targetPos = carInfo[ ui ].centerV + Quaternion.Euler( 0f, 270f, 0f ) * _RoadTrgtPos;
-						carInfo[ ui ].status = 1;
+						carInfo[ ui ].status = (int)CAR_DRIVE.right;
 						break;
 				}
 				break;
@@ -454,7 +454,7 @@ public class carCtrler03 : MonoBehaviour
 
 		switch ( carInfo[ ui ].dstConnect )
 		{
-			case 2:	// 下を見る
+			case (int)direction.S:	// 下を見る
 				// The bounds test covers only rows; a west or east step from an edge column wraps
 				// into the next row, so it relies on connectW and connectE being 0 there.
 				mpos = ((mj-1) * henRoadInfo) + mi;
@@ -468,22 +468,22 @@ public class carCtrler03 : MonoBehaviour
 					carInfo[ ui ].curveLength = 0.5f;
 					carInfo[ ui ].curveTime = 3f;
 					carInfo[ ui ].curveTimeMax = 3f;
-					carInfo[ ui ].targetPos = carInfo[ ui ].centerV + getRoadQue( 2 ) * _RoadTrgtPos;
-					carInfo[ ui ].status = 4;
+					carInfo[ ui ].targetPos = carInfo[ ui ].centerV + getRoadQue( (int)direction.S ) * _RoadTrgtPos;
+					carInfo[ ui ].status = (int)CAR_DRIVE.uturn;
 				}
 				else
 				{
-					carInfo[ ui ].status = 3;
+					carInfo[ ui ].status = (int)CAR_DRIVE.next;
 					carInfo[ ui ].nowRoadInfoPos = mpos;
 					carInfo[ ui ].centerV = roadInfo[ mpos ].centerV;
 					// In the new cell the car comes in from the opposite side, so a southward exit
 					// becomes an entry from 8.
-					carInfo[ ui ].srcConnect = 8;
-					carInfo[ ui ].dstConnect = getRandomNum( 8, roadInfo[ mpos ].edge );
-					carInfo[ ui ].targetPos = roadInfo[ mpos ].centerV + getRoadQue( 8 ) * _RoadCenterPos;
+					carInfo[ ui ].srcConnect = (int)direction.N;
+					carInfo[ ui ].dstConnect = getRandomNum( (int)direction.N, roadInfo[ mpos ].edge );
+					carInfo[ ui ].targetPos = roadInfo[ mpos ].centerV + getRoadQue( (int)direction.N ) * _RoadCenterPos;
 				}
 				break;
-			case 4:	// 左を見る
+			case (int)direction.W:	// 左を見る
 				mpos = (mj * henRoadInfo) + (mi - 1);
 				if ( roadInfo[ carInfo[ ui ].nowRoadInfoPos ].connectW == 0 || mpos < 0 || mpos >= maxRoadInfo )
 				{
@@ -493,20 +493,20 @@ public class carCtrler03 : MonoBehaviour
 					carInfo[ ui ].curveLength = 0.5f;
 					carInfo[ ui ].curveTime = 3f;
 					carInfo[ ui ].curveTimeMax = 3f;
-					carInfo[ ui ].targetPos = carInfo[ ui ].centerV + getRoadQue( 4 ) * _RoadTrgtPos;
-					carInfo[ ui ].status = 4;
+					carInfo[ ui ].targetPos = carInfo[ ui ].centerV + getRoadQue( (int)direction.W ) * _RoadTrgtPos;
+					carInfo[ ui ].status = (int)CAR_DRIVE.uturn;
 				}
 				else
 				{
-					carInfo[ ui ].status = 3;
+					carInfo[ ui ].status = (int)CAR_DRIVE.next;
 					carInfo[ ui ].nowRoadInfoPos = mpos;
 					carInfo[ ui ].centerV = roadInfo[ mpos ].centerV;
-					carInfo[ ui ].srcConnect = 6;
-					carInfo[ ui ].dstConnect = getRandomNum( 6, roadInfo[ mpos ].edge );
-					carInfo[ ui ].targetPos = roadInfo[ mpos ].centerV + getRoadQue( 6 ) * _RoadCenterPos;
+					carInfo[ ui ].srcConnect = (int)direction.E;
+					carInfo[ ui ].dstConnect = getRandomNum( (int)direction.E, roadInfo[ mpos ].edge );
+					carInfo[ ui ].targetPos = roadInfo[ mpos ].centerV + getRoadQue( (int)direction.E ) * _RoadCenterPos;
 				}
 				break;
-			case 6:	// 右を見る
+			case (int)direction.E:	// 右を見る
 				mpos = (mj * henRoadInfo) + (mi + 1);
 				if ( roadInfo[ carInfo[ ui ].nowRoadInfoPos ].connectE == 0 || mpos < 0 || mpos >= maxRoadInfo )
 				{
@@ -516,21 +516,21 @@ public class carCtrler03 : MonoBehaviour
 					carInfo[ ui ].curveLength = 0.5f;
 					carInfo[ ui ].curveTime = 3f;
 					carInfo[ ui ].curveTimeMax = 3f;
-					carInfo[ ui ].targetPos = carInfo[ ui ].centerV + getRoadQue( 6 ) * _RoadTrgtPos;
-					carInfo[ ui ].status = 4;
+					carInfo[ ui ].targetPos = carInfo[ ui ].centerV + getRoadQue( (int)direction.E ) * _RoadTrgtPos;
+					carInfo[ ui ].status = (int)CAR_DRIVE.uturn;
 				}
 				else
 				{
-					carInfo[ ui ].status = 3;
+					carInfo[ ui ].status = (int)CAR_DRIVE.next;
 					carInfo[ ui ].nowRoadInfoPos = mpos;
 					carInfo[ ui ].centerV = roadInfo[ mpos ].centerV;
-					carInfo[ ui ].srcConnect = 4;
-					carInfo[ ui ].dstConnect = getRandomNum( 4, roadInfo[ mpos ].edge );
-					carInfo[ ui ].targetPos = roadInfo[ mpos ].centerV + getRoadQue( 4 ) * _RoadCenterPos;
+					carInfo[ ui ].srcConnect = (int)direction.W;
+					carInfo[ ui ].dstConnect = getRandomNum( (int)direction.W, roadInfo[ mpos ].edge );
+					carInfo[ ui ].targetPos = roadInfo[ mpos ].centerV + getRoadQue( (int)direction.W ) * _RoadCenterPos;
 				}
 				break;
 
-			case 8:	// 上を見る
+			case (int)direction.N:	// 上を見る
 				mpos = ((mj+1) * henRoadInfo) + mi;
 				if ( roadInfo[ carInfo[ ui ].nowRoadInfoPos ].connectN == 0 || mpos < 0 || mpos >= maxRoadInfo )
 				{
@@ -540,19 +540,19 @@ public class carCtrler03 : MonoBehaviour
 					carInfo[ ui ].curveLength = 0.5f;
 					carInfo[ ui ].curveTime = 3f;
 					carInfo[ ui ].curveTimeMax = 3f;
-					carInfo[ ui ].targetPos = carInfo[ ui ].centerV + getRoadQue( 8 ) * _RoadTrgtPos;
-					carInfo[ ui ].status = 4;
+					carInfo[ ui ].targetPos = carInfo[ ui ].centerV + getRoadQue( (int)direction.N ) * _RoadTrgtPos;
+					carInfo[ ui ].status = (int)CAR_DRIVE.uturn;
 					//回転する時間作る
 				}
 				else
 				{
 					//道がある場合は、プログラムが見ている向きと指定する
-					carInfo[ ui ].status = 3;
+					carInfo[ ui ].status = (int)CAR_DRIVE.next;
 					carInfo[ ui ].nowRoadInfoPos = mpos;
 					carInfo[ ui ].centerV = roadInfo[ mpos ].centerV;
-					carInfo[ ui ].srcConnect = 2;
-					carInfo[ ui ].dstConnect = getRandomNum( 2, roadInfo[ mpos ].edge );
-					carInfo[ ui ].targetPos = roadInfo[ mpos ].centerV + getRoadQue( 2 ) * _RoadCenterPos;
+					carInfo[ ui ].srcConnect = (int)direction.S;
+					carInfo[ ui ].dstConnect = getRandomNum( (int)direction.S, roadInfo[ mpos ].edge );
+					carInfo[ ui ].targetPos = roadInfo[ mpos ].centerV + getRoadQue( (int)direction.S ) * _RoadCenterPos;
 				}
 				break;
 		}

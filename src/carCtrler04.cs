@@ -53,17 +53,17 @@ public class carCtrler04 : MonoBehaviour
 			
 			// -1 means this tile has no opening on that side, 0 means it opens but the neighbour
 			// does not open back, and 1 means both open.
-			roadInfo[_n].connectN = chkRoad(_i,_j,8) ? chkRoad( _i, _j+1, 2 ) ? 1 : 0 : -1;
-			roadInfo[_n].connectE = chkRoad(_i,_j,6) ? chkRoad( _i+1, _j, 4 ) ? 1 : 0 : -1;
-			roadInfo[_n].connectW = chkRoad(_i,_j,4) ? chkRoad( _i-1, _j, 6 ) ? 1 : 0 : -1;
-			roadInfo[_n].connectS = chkRoad(_i,_j,2) ? chkRoad( _i, _j-1, 8 ) ? 1 : 0 : -1;
+			roadInfo[_n].connectN = chkRoad(_i,_j,(int)direction.N) ? chkRoad( _i, _j+1, (int)direction.S ) ? 1 : 0 : -1;
+			roadInfo[_n].connectE = chkRoad(_i,_j,(int)direction.E) ? chkRoad( _i+1, _j, (int)direction.W ) ? 1 : 0 : -1;
+			roadInfo[_n].connectW = chkRoad(_i,_j,(int)direction.W) ? chkRoad( _i-1, _j, (int)direction.E ) ? 1 : 0 : -1;
+			roadInfo[_n].connectS = chkRoad(_i,_j,(int)direction.S) ? chkRoad( _i, _j-1, (int)direction.N ) ? 1 : 0 : -1;
 			
 			
 			roadInfo[_n].edge = new List<int>();
-			if( roadInfo[_n].connectN != -1 ){ roadInfo[_n].edge.Add( 8 ); }
-			if( roadInfo[_n].connectE != -1 ){ roadInfo[_n].edge.Add( 6 ); }
-			if( roadInfo[_n].connectW != -1 ){ roadInfo[_n].edge.Add( 4 ); }
-			if( roadInfo[_n].connectS != -1 ){ roadInfo[_n].edge.Add( 2 ); }
+			if( roadInfo[_n].connectN != -1 ){ roadInfo[_n].edge.Add( (int)direction.N ); }
+			if( roadInfo[_n].connectE != -1 ){ roadInfo[_n].edge.Add( (int)direction.E ); }
+			if( roadInfo[_n].connectW != -1 ){ roadInfo[_n].edge.Add( (int)direction.W ); }
+			if( roadInfo[_n].connectS != -1 ){ roadInfo[_n].edge.Add( (int)direction.S ); }
 			
 			
 			roadInfo[_n].isAliveRoad = objCon.roadData[_i,_j] != -1 ? true : false;
@@ -89,7 +89,7 @@ public class carCtrler04 : MonoBehaviour
 			
 			_carP = new cCarInfo();
 			
-			_carP.status = 0;
+			_carP.status = (int)CAR_DRIVE.straight;
 			_carP.nowRoadInfoPos = _n;
 			
 			_carP.centerV = roadInfo[_n].centerV;
@@ -116,9 +116,9 @@ public class carCtrler04 : MonoBehaviour
 	Quaternion getRoadQue( int news )
 	{
 		switch( news ){
-		case 4:	return Quaternion.Euler( 0,  90, 0 );		// _RoadQueW
-		case 6: return Quaternion.Euler( 0, 270, 0 );		// _RoadQueE
-		case 8: return Quaternion.Euler( 0, 180, 0 );		// _RoadQueN
+		case (int)direction.W:	return Quaternion.Euler( 0,  90, 0 );		// _RoadQueW
+		case (int)direction.E: return Quaternion.Euler( 0, 270, 0 );		// _RoadQueE
+		case (int)direction.N: return Quaternion.Euler( 0, 180, 0 );		// _RoadQueN
 		default:			return Quaternion.identity;	// _RoadQueS
 		}
 	}
@@ -136,34 +136,34 @@ public class carCtrler04 : MonoBehaviour
 		if( objCon.roadData[ i, j ] == -1 ){ return false; }
 		
 		switch( objCon.roadData[ i, j ] ){
-		case 0:	// straight
+		case (int)ROAD.straight:	// straight
 			switch( objCon.roadDataDeg[ i, j ] ){
-			case 0:	return direction == 4 || direction == 6 ? true : false;
-			case 1:	return direction == 2 || direction == 8 ? true : false;
-			case 2:	return direction == 4 || direction == 6 ? true : false;
-			case 3:	return direction == 2 || direction == 8 ? true : false;
+			case 0:	return direction == (int)global::direction.W || direction == (int)global::direction.E ? true : false;
+			case 1:	return direction == (int)global::direction.S || direction == (int)global::direction.N ? true : false;
+			case 2:	return direction == (int)global::direction.W || direction == (int)global::direction.E ? true : false;
+			case 3:	return direction == (int)global::direction.S || direction == (int)global::direction.N ? true : false;
 			}
 			break;
 		
-		case 1:	// L
+		case (int)ROAD.curve:	// L
 			switch( objCon.roadDataDeg[ i, j ] ){
-			case 0:	return direction == 6 || direction == 8 ? true : false;
-			case 1:	return direction == 2 || direction == 6 ? true : false;
-			case 2:	return direction == 2 || direction == 4 ? true : false;
-			case 3:	return direction == 4 || direction == 8 ? true : false;
+			case 0:	return direction == (int)global::direction.E || direction == (int)global::direction.N ? true : false;
+			case 1:	return direction == (int)global::direction.S || direction == (int)global::direction.E ? true : false;
+			case 2:	return direction == (int)global::direction.S || direction == (int)global::direction.W ? true : false;
+			case 3:	return direction == (int)global::direction.W || direction == (int)global::direction.N ? true : false;
 			}
 			break;
 
-		case 2:	// T
+		case (int)ROAD.T:	// T
 			switch( objCon.roadDataDeg[ i, j ] ){
-			case 0:	return direction !=  4 ? true : false;
-			case 1:	return direction !=  8 ? true : false;
-			case 2:	return direction !=  6 ? true : false;
-			case 3:	return direction !=  2 ? true : false;
+			case 0:	return direction !=  (int)global::direction.W ? true : false;
+			case 1:	return direction !=  (int)global::direction.N ? true : false;
+			case 2:	return direction !=  (int)global::direction.E ? true : false;
+			case 3:	return direction !=  (int)global::direction.S ? true : false;
 			}
 			break;
 
-		case 3:	// +
+		case (int)ROAD.cross:	// +
 			return true;
 
 		}
@@ -209,7 +209,7 @@ public class carCtrler04 : MonoBehaviour
 			// Status cycle: 0 drives to the tile center, 1 turns, 2 drives to the exit edge, 3
 			// crosses into the next tile, 4 makes a U-turn at a closed edge; then back to 0.
 			switch( carInfo[ui].status ){
-			case 0:	// ==== stright
+			case (int)CAR_DRIVE.straight:	// ==== stright
 				carInfo[ui].car.transform.position = Vector3.MoveTowards(
 					carInfo[ui].car.transform.position, carInfo[ui].targetPos, 1f*Time.deltaTime );
 				if( Vector3.Distance( carInfo[ui].car.transform.position, carInfo[ui].targetPos ) < 0.001f ){
@@ -220,7 +220,7 @@ public class carCtrler04 : MonoBehaviour
 				}
 				break;
 			
-			case 1:	// ==== curve
+			case (int)CAR_DRIVE.right:	// ==== curve
 				carInfo[ui].curveDeg += carInfo[ui].curveDegAdd*Time.deltaTime;
 				
 				uV = carInfo[ui].curvePoint;
@@ -236,12 +236,12 @@ public class carCtrler04 : MonoBehaviour
 				
 				carInfo[ui].curveTime -= Time.deltaTime;
 				if( carInfo[ui].curveTime <= 0f ){
-					carInfo[ui].status = 2;
+					carInfo[ui].status = (int)CAR_DRIVE.rightend;
 					break;
 				}
 				break;
 
-			case 2:	// ==== straight
+			case (int)CAR_DRIVE.rightend:	// ==== straight
 				carInfo[ui].car.transform.position = Vector3.MoveTowards(
 					carInfo[ui].car.transform.position, carInfo[ui].targetPos, 1f*Time.deltaTime );
 				if( Vector3.Distance( carInfo[ui].car.transform.position, carInfo[ui].targetPos ) < 0.001f ){
@@ -249,16 +249,16 @@ public class carCtrler04 : MonoBehaviour
 				}
 				break;
 			
-			case 3:	// ==== straight
+			case (int)CAR_DRIVE.next:	// ==== straight
 
 				carInfo[ui].car.transform.position = Vector3.MoveTowards(
 					carInfo[ui].car.transform.position, carInfo[ui].targetPos, 1f*Time.deltaTime );
 				if( Vector3.Distance( carInfo[ui].car.transform.position, carInfo[ui].targetPos ) < 0.001f ){
-					carInfo[ui].status = 0;
+					carInfo[ui].status = (int)CAR_DRIVE.straight;
 				}
 				break;
 			
-			case 4:	// ==== curve
+			case (int)CAR_DRIVE.uturn:	// ==== curve
 
 				carInfo[ui].curveDeg += carInfo[ui].curveDegAdd*Time.deltaTime;
 				
@@ -281,7 +281,7 @@ public class carCtrler04 : MonoBehaviour
 					carInfo[ui].targetPos = carInfo[ui].centerV + getRoadQue( carInfo[ui].srcConnect )*_RoadCenterPos;
 					carInfo[ui].car.transform.rotation = getRoadQue( carInfo[ui].srcConnect );
 					
-					carInfo[ui].status = 0;
+					carInfo[ui].status = (int)CAR_DRIVE.straight;
 					break;
 				}
 				break;
@@ -298,14 +298,14 @@ public class carCtrler04 : MonoBehaviour
 	void makeMovingMethod()
 	{
 		switch( carInfo[ui].srcConnect ){
-		case 2:
+		case (int)direction.S:
 			switch( carInfo[ui].dstConnect ){
-			case 8:
+			case (int)direction.N:
 				carInfo[ui].targetPos = carInfo[ui].centerV + Quaternion.Euler( 0, 0, 0 )*_RoadTrgtPos;
-				carInfo[ui].status = 2;
+				carInfo[ui].status = (int)CAR_DRIVE.rightend;
 				break;
 			
-			case 4:
+			case (int)direction.W:
 				carInfo[ui].srcQue = carInfo[ui].car.transform.rotation;
 				carInfo[ui].dstQue = Quaternion.Euler( 0, 270, 0 );
 				carInfo[ui].curvePoint = carInfo[ui].centerV + Vector3.back*_RoadCenterLength + Vector3.left*_RoadCenterLength;
@@ -319,10 +319,10 @@ public class carCtrler04 : MonoBehaviour
 				carInfo[ui].curveTimeMax = 1f;
 				
 				carInfo[ui].targetPos = carInfo[ui].centerV + Quaternion.Euler( 0, 270, 0 )*_RoadTrgtPos;
-				carInfo[ui].status = 1;
+				carInfo[ui].status = (int)CAR_DRIVE.right;
 				break;
 
-			case 6:
+			case (int)direction.E:
 				carInfo[ui].srcQue = carInfo[ui].car.transform.rotation;
 				carInfo[ui].dstQue = Quaternion.Euler( 0, 90, 0 );
 				carInfo[ui].curvePoint = carInfo[ui].centerV + Vector3.back*_RoadCenterLength + Vector3.right*_RoadCenterLength;
@@ -333,19 +333,19 @@ public class carCtrler04 : MonoBehaviour
 				carInfo[ui].curveTimeMax = 2f;
 				
 				carInfo[ui].targetPos = carInfo[ui].centerV + Quaternion.Euler( 0, 90, 0 )*_RoadTrgtPos;
-				carInfo[ui].status = 1;
+				carInfo[ui].status = (int)CAR_DRIVE.right;
 				break;
 			}
 			break;
 		
-		case 4:
+		case (int)direction.W:
 			switch( carInfo[ui].dstConnect ){
-			case 6:
+			case (int)direction.E:
 				carInfo[ui].targetPos = carInfo[ui].centerV + Quaternion.Euler( 0, 90, 0 )*_RoadTrgtPos;
-				carInfo[ui].status = 2;
+				carInfo[ui].status = (int)CAR_DRIVE.rightend;
 				break;
 			
-			case 8:
+			case (int)direction.N:
 				carInfo[ui].srcQue = carInfo[ui].car.transform.rotation;
 				carInfo[ui].dstQue = Quaternion.Euler( 0, 0, 0 );
 				carInfo[ui].curvePoint = carInfo[ui].centerV + Vector3.forward*_RoadCenterLength + Vector3.left*_RoadCenterLength;
@@ -356,10 +356,10 @@ public class carCtrler04 : MonoBehaviour
 				carInfo[ui].curveTimeMax = 1f;
 				
 				carInfo[ui].targetPos = carInfo[ui].centerV + Quaternion.Euler( 0, 0, 0 )*_RoadTrgtPos;
-				carInfo[ui].status = 1;
+				carInfo[ui].status = (int)CAR_DRIVE.right;
 				break;
 
-			case 2:
+			case (int)direction.S:
 				carInfo[ui].srcQue = carInfo[ui].car.transform.rotation;
 				carInfo[ui].dstQue = Quaternion.Euler( 0, 180, 0 );
 				carInfo[ui].curvePoint = carInfo[ui].centerV + Vector3.back*_RoadCenterLength + Vector3.left*_RoadCenterLength;
@@ -370,19 +370,19 @@ public class carCtrler04 : MonoBehaviour
 				carInfo[ui].curveTimeMax = 2f;
 				
 				carInfo[ui].targetPos = carInfo[ui].centerV + Quaternion.Euler( 0, 180, 0 )*_RoadTrgtPos;
-				carInfo[ui].status = 1;
+				carInfo[ui].status = (int)CAR_DRIVE.right;
 				break;
 			}
 			break;
 
-		case 6:
+		case (int)direction.E:
 			switch( carInfo[ui].dstConnect ){
-			case 4:
+			case (int)direction.W:
 				carInfo[ui].targetPos = carInfo[ui].centerV + Quaternion.Euler( 0, 270, 0 )*_RoadTrgtPos;
-				carInfo[ui].status = 2;
+				carInfo[ui].status = (int)CAR_DRIVE.rightend;
 				break;
 			
-			case 2:
+			case (int)direction.S:
 				carInfo[ui].srcQue = carInfo[ui].car.transform.rotation;
 				carInfo[ui].dstQue = Quaternion.Euler( 0, 180, 0 );
 				carInfo[ui].curvePoint = carInfo[ui].centerV + Vector3.back*_RoadCenterLength + Vector3.right*_RoadCenterLength;
@@ -393,10 +393,10 @@ public class carCtrler04 : MonoBehaviour
 				carInfo[ui].curveTimeMax = 1f;
 				
 				carInfo[ui].targetPos = carInfo[ui].centerV + Quaternion.Euler( 0, 180, 0 )*_RoadTrgtPos;
-				carInfo[ui].status = 1;
+				carInfo[ui].status = (int)CAR_DRIVE.right;
 				break;
 
-			case 8:
+			case (int)direction.N:
 				carInfo[ui].srcQue = carInfo[ui].car.transform.rotation;
 				carInfo[ui].dstQue = Quaternion.Euler( 0, 0, 0 );
 				carInfo[ui].curvePoint = carInfo[ui].centerV + Vector3.forward*_RoadCenterLength + Vector3.right*_RoadCenterLength;
@@ -407,19 +407,19 @@ public class carCtrler04 : MonoBehaviour
 				carInfo[ui].curveTimeMax = 2f;
 				
 				carInfo[ui].targetPos = carInfo[ui].centerV + Quaternion.Euler( 0, 0, 0 )*_RoadTrgtPos;
-				carInfo[ui].status = 1;
+				carInfo[ui].status = (int)CAR_DRIVE.right;
 				break;
 			}
 			break;
 
-		case 8:
+		case (int)direction.N:
 			switch( carInfo[ui].dstConnect ){
-			case 2:
+			case (int)direction.S:
 				carInfo[ui].targetPos = carInfo[ui].centerV + Quaternion.Euler( 0, 180, 0 )*_RoadTrgtPos;
-				carInfo[ui].status = 2;
+				carInfo[ui].status = (int)CAR_DRIVE.rightend;
 				break;
 			
-			case 6:
+			case (int)direction.E:
 				carInfo[ui].srcQue = carInfo[ui].car.transform.rotation;
 				carInfo[ui].dstQue = Quaternion.Euler( 0, 90, 0 );
 				carInfo[ui].curvePoint = carInfo[ui].centerV + Vector3.forward*_RoadCenterLength + Vector3.right*_RoadCenterLength;
@@ -430,10 +430,10 @@ public class carCtrler04 : MonoBehaviour
 				carInfo[ui].curveTimeMax = 1f;
 				
 				carInfo[ui].targetPos = carInfo[ui].centerV + Quaternion.Euler( 0, 90, 0 )*_RoadTrgtPos;
-				carInfo[ui].status = 1;
+				carInfo[ui].status = (int)CAR_DRIVE.right;
 				break;
 
-			case 4:
+			case (int)direction.W:
 				carInfo[ui].srcQue = carInfo[ui].car.transform.rotation;
 				carInfo[ui].dstQue = Quaternion.Euler( 0, 270, 0 );
 				carInfo[ui].curvePoint = carInfo[ui].centerV + Vector3.forward*_RoadCenterLength + Vector3.left*_RoadCenterLength;
@@ -444,7 +444,7 @@ public class carCtrler04 : MonoBehaviour
 				carInfo[ui].curveTimeMax = 2f;
 				
 				carInfo[ui].targetPos = carInfo[ui].centerV + Quaternion.Euler( 0, 270, 0 )*_RoadTrgtPos;
-				carInfo[ui].status = 1;
+				carInfo[ui].status = (int)CAR_DRIVE.right;
 				break;
 			}
 			break;
@@ -462,7 +462,7 @@ public class carCtrler04 : MonoBehaviour
 		mj = carInfo[ui].nowRoadInfoPos / henRoadInfo;
 		
 		switch( carInfo[ui].dstConnect ){
-		case 2:
+		case (int)direction.S:
 			// Tile index is j*7+i; going south subtracts a row. Example: tile 10 (i=3, j=1) to the
 			// south gives 3.
 			mpos = (mj-1)*henRoadInfo + mi;
@@ -481,19 +481,19 @@ public class carCtrler04 : MonoBehaviour
 				carInfo[ui].curveTime = 3f;
 				carInfo[ui].curveTimeMax = 3f;
 				
-				carInfo[ui].targetPos = carInfo[ui].centerV + getRoadQue( 2 )*_RoadTrgtPos;
-				carInfo[ui].status = 4;
+				carInfo[ui].targetPos = carInfo[ui].centerV + getRoadQue( (int)direction.S )*_RoadTrgtPos;
+				carInfo[ui].status = (int)CAR_DRIVE.uturn;
 			} else {
-				carInfo[ui].status = 3;
+				carInfo[ui].status = (int)CAR_DRIVE.next;
 				carInfo[ui].nowRoadInfoPos = mpos;
 				carInfo[ui].centerV = roadInfo[mpos].centerV;
-				carInfo[ui].srcConnect = 8;
-				carInfo[ui].dstConnect = getRandomNum( 8, roadInfo[mpos].edge );
-				carInfo[ui].targetPos = roadInfo[mpos].centerV + getRoadQue( 8 )*_RoadCenterPos;
+				carInfo[ui].srcConnect = (int)direction.N;
+				carInfo[ui].dstConnect = getRandomNum( (int)direction.N, roadInfo[mpos].edge );
+				carInfo[ui].targetPos = roadInfo[mpos].centerV + getRoadQue( (int)direction.N )*_RoadCenterPos;
 			}
 			break;
 			
-		case 4:
+		case (int)direction.W:
 			// The mpos range test only catches the grid going past the first or last row. A west
 			// or east step off a row edge stays in range, so it relies on connectW/connectE being
 			// 0 there, which chkRoad gives for out-of-grid neighbours.
@@ -508,19 +508,19 @@ public class carCtrler04 : MonoBehaviour
 				carInfo[ui].curveTime = 3f;
 				carInfo[ui].curveTimeMax = 3f;
 				
-				carInfo[ui].targetPos = carInfo[ui].centerV + getRoadQue( 4 )*_RoadTrgtPos;
-				carInfo[ui].status = 4;
+				carInfo[ui].targetPos = carInfo[ui].centerV + getRoadQue( (int)direction.W )*_RoadTrgtPos;
+				carInfo[ui].status = (int)CAR_DRIVE.uturn;
 			} else {
-				carInfo[ui].status = 3;
+				carInfo[ui].status = (int)CAR_DRIVE.next;
 				carInfo[ui].nowRoadInfoPos = mpos;
 				carInfo[ui].centerV = roadInfo[mpos].centerV;
-				carInfo[ui].srcConnect = 6;
-				carInfo[ui].dstConnect = getRandomNum( 6, roadInfo[mpos].edge );
-				carInfo[ui].targetPos = roadInfo[mpos].centerV + getRoadQue( 6 )*_RoadCenterPos;
+				carInfo[ui].srcConnect = (int)direction.E;
+				carInfo[ui].dstConnect = getRandomNum( (int)direction.E, roadInfo[mpos].edge );
+				carInfo[ui].targetPos = roadInfo[mpos].centerV + getRoadQue( (int)direction.E )*_RoadCenterPos;
 			}
 			break;
 		
-		case 6:
+		case (int)direction.E:
 			mpos = 	mj*henRoadInfo + (mi+1);
 			if( roadInfo[carInfo[ui].nowRoadInfoPos].connectE == 0
 			 || mpos < 0
@@ -532,19 +532,19 @@ public class carCtrler04 : MonoBehaviour
 				carInfo[ui].curveTime = 3f;
 				carInfo[ui].curveTimeMax = 3f;
 				
-				carInfo[ui].targetPos = carInfo[ui].centerV + getRoadQue( 6 )*_RoadTrgtPos;
-				carInfo[ui].status = 4;
+				carInfo[ui].targetPos = carInfo[ui].centerV + getRoadQue( (int)direction.E )*_RoadTrgtPos;
+				carInfo[ui].status = (int)CAR_DRIVE.uturn;
 			} else {
-				carInfo[ui].status = 3;
+				carInfo[ui].status = (int)CAR_DRIVE.next;
 				carInfo[ui].nowRoadInfoPos = mpos;
 				carInfo[ui].centerV = roadInfo[mpos].centerV;
-				carInfo[ui].srcConnect = 4;
-				carInfo[ui].dstConnect = getRandomNum( 4, roadInfo[mpos].edge );
-				carInfo[ui].targetPos = roadInfo[mpos].centerV + getRoadQue( 4 )*_RoadCenterPos;
+				carInfo[ui].srcConnect = (int)direction.W;
+				carInfo[ui].dstConnect = getRandomNum( (int)direction.W, roadInfo[mpos].edge );
+				carInfo[ui].targetPos = roadInfo[mpos].centerV + getRoadQue( (int)direction.W )*_RoadCenterPos;
 			}
 			break;
 		
-		case 8:
+		case (int)direction.N:
 			mpos = 	(mj+1)*henRoadInfo + mi;
 			if( roadInfo[carInfo[ui].nowRoadInfoPos].connectN == 0
 			 || mpos < 0
@@ -556,15 +556,15 @@ public class carCtrler04 : MonoBehaviour
 				carInfo[ui].curveTime = 3f;
 				carInfo[ui].curveTimeMax = 3f;
 				
-				carInfo[ui].targetPos = carInfo[ui].centerV + getRoadQue( 8 )*_RoadTrgtPos;
-				carInfo[ui].status = 4;
+				carInfo[ui].targetPos = carInfo[ui].centerV + getRoadQue( (int)direction.N )*_RoadTrgtPos;
+				carInfo[ui].status = (int)CAR_DRIVE.uturn;
 			} else {
-				carInfo[ui].status = 3;
+				carInfo[ui].status = (int)CAR_DRIVE.next;
 				carInfo[ui].nowRoadInfoPos = mpos;
 				carInfo[ui].centerV = roadInfo[mpos].centerV;
-				carInfo[ui].srcConnect = 2;
-				carInfo[ui].dstConnect = getRandomNum( 2, roadInfo[mpos].edge );
-				carInfo[ui].targetPos = roadInfo[mpos].centerV + getRoadQue( 2 )*_RoadCenterPos;
+				carInfo[ui].srcConnect = (int)direction.S;
+				carInfo[ui].dstConnect = getRandomNum( (int)direction.S, roadInfo[mpos].edge );
+				carInfo[ui].targetPos = roadInfo[mpos].centerV + getRoadQue( (int)direction.S )*_RoadCenterPos;
 			}
 			break;
 		}
