@@ -311,11 +311,9 @@ public class AdAndroid : MonoBehaviour
 			// The first display creates the view, wires its events and loads it. Later displays
 			// only re-show the same view.
 			if( Admob_bnr == null ){
-				string adId = Admob_Banner;
-
 				// BannerView の作成
 				Admob_bnr = new BannerView(
-					adId, AdSize.SmartBanner, AdPosition.Bottom);
+					Admob_Banner, AdSize.SmartBanner, AdPosition.Bottom);
 
 				// Request 作成
 				AdRequest request = new AdRequest.Builder().Build();
@@ -373,13 +371,12 @@ public class AdAndroid : MonoBehaviour
 	{
 		//InterstialAd
 		// プラグインの初期化
-		string adinsId = Admob_InterS;
 		// Any previous interstitial is destroyed first, so only one instance holds the load.
 		if (Admob_ins != null) {
 			Admob_ins.Destroy();
 			Admob_ins = null;
 		}
-		Admob_ins = new InterstitialAd(adinsId);
+		Admob_ins = new InterstitialAd(Admob_InterS);
 
 		// InterstitialAd を初期化する
 		AdRequest request = new AdRequest.Builder().Build();

@@ -146,14 +146,12 @@ public class objCtrler03 : MonoBehaviour
 		rd = new int[MakeXY-1,MakeXY-1];
 		o = new int[MakeXY,MakeXY];
 		
-		int roadR = 4;
-		int roadR2 = 3;
 		for(int i = 0;i<MakeXY-1;i++){
 			for(int j = 0;j<MakeXY-1;j++){
 				// Road type 0..3, so roads needs at least 4 entries.
-				r[i,j]=UnityEngine.Random.Range(0,roadR);
+				r[i,j]=UnityEngine.Random.Range(0,4);
 				// Turn is 0..2, in 90-degree steps.
-				rd[i,j]=UnityEngine.Random.Range(0,roadR2);
+				rd[i,j]=UnityEngine.Random.Range(0,3);
 			}
 		}
 		int allObj;
